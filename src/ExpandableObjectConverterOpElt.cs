@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing.Design;
 
-using torneTec.Instrumentation.Visualization.Instruments;
-using MultistateDisplayBlockset;
-using torneTec.Instrumentation.Visualization.XGrid.TypeDefinitions;
 
 namespace torneTec.Visualization.Instruments
 {
@@ -48,11 +45,11 @@ namespace torneTec.Visualization.Instruments
                     // one of the following properties...
                     switch (displaymode)
                     {
-                    // Text-only mode hides the global, text and default-state groups and
+                    // LED-only mode hides the global, text and default-state groups and
                     // DefaultText, and keeps LedSettings and DefaultColor. For example, a base
                     // list of GlobalSettings, LedSettings, TextSettings, DefaultColor and
                     // DefaultText becomes LedSettings and DefaultColor.
-                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.dsMSdispModeOnlyTextSettings:
+                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.MultiStateDisplayModeLed:
                         // Names are matched exactly as strings, so renaming a property on
                         // MultiStateDisplayOpElt silently makes it visible in every mode.
                         switch (propertyDescriptor.Name)
@@ -68,9 +65,9 @@ namespace torneTec.Visualization.Instruments
                                 break;
                         }
                         break;
-                    // Color-only mode mirrors the text-only case: LedSettings and DefaultColor go,
+                    // Text-only mode mirrors the LED-only case: LedSettings and DefaultColor go,
                     // and TextSettings and DefaultText remain.
-                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.dsMSdispModeOnlyColorSettings:
+                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.MultiStateDisplayModeText:
                         switch (propertyDescriptor.Name)
                         {
                             case "GlobalSettings":
@@ -85,8 +82,8 @@ namespace torneTec.Visualization.Instruments
                         }
                         break;
                     // GlobalSettings, DefaultText and DefaultColor stay listed here, since this
-                    // mode uses one global color and text.
-                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.dsMSdispModeGlobalColorAndText:
+                    // mode shows both the LED and the text.
+                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText:
                         switch (propertyDescriptor.Name)
                         {
                             case "LedSettings":
@@ -101,7 +98,7 @@ namespace torneTec.Visualization.Instruments
                         break;
                     // This is the only mode that keeps DefaultState, and it hides both default
                     // values.
-                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.dsMSdispModeGlobalColorBasedText:
+                    case torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants.MultiStateDisplayModeCustom:
                         switch (propertyDescriptor.Name)
                         {
                             case "TextSettings":

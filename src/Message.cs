@@ -137,15 +137,15 @@ namespace torneTec.Visualization.Instruments
 		{
 			get
 			{
-				// Cycling and encoding modes always report enabled, the no-encoding-no-cycling
+				// Text and LED-and-text modes always report enabled, the LED
 				// mode always reports disabled; only other modes return the stored flag.
 				bool enabled = m_Enabled;
 				MultiStateDisplayModeConstants multiStateDisplayMode = Owner.Owner.Owner.DisplayMode;
-				if (multiStateDisplayMode == MultiStateDisplayModeConstants.msdmCycling || multiStateDisplayMode == MultiStateDisplayModeConstants.msdmEncoding)
+				if (multiStateDisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeText || multiStateDisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText)
 				{
 					enabled = true;
 				}
-				else if (multiStateDisplayMode == MultiStateDisplayModeConstants.msdmNoEncodingNoCycling)
+				else if (multiStateDisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeLed)
 				{
 					enabled = false;
 				}
@@ -154,9 +154,9 @@ namespace torneTec.Visualization.Instruments
 			set
 			{
 				MultiStateDisplayModeConstants multiStateDisplayMode = Owner.Owner.Owner.DisplayMode;
-				// The stored flag changes only in customized mode; in other modes the assignment
+				// The stored flag changes only in custom mode; in other modes the assignment
 				// is ignored without error.
-				if (multiStateDisplayMode == MultiStateDisplayModeConstants.msdmCustomized)
+				if (multiStateDisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeCustom)
 				{
 					if ((m_Enabled != value))
 					{

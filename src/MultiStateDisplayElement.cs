@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Runtime.Serialization;
 using torneTec.Common;
-using torneTec.Visualization.Instruments.MFCSerialization;
 using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.Instruments.Properties;
 using System.ComponentModel;

@@ -8,19 +8,14 @@ using torneTec.Common;
 using torneTec.Common.Automation;
 using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Automation.Internal;
-using torneTec.Visualization.Data;
-using torneTec.Visualization.Drawing;
 using torneTec.Visualization.Instruments.MFCDeserialization;
 using torneTec.Visualization.Layouter;
 using torneTec.Visualization.PropertyGrid;
-using torneTec.Visualization.PropertyGrid.Editors;
 using torneTec.Visualization.Searching;
-using torneTec.Visualization.Utilities;
 using System.Windows.Forms;
 using ComTypes = System.Runtime.InteropServices.ComTypes;
 using torneTec.Visualization.Automation;
 using torneTec.Common.Automation.Enums;
-using torneTec.Common.Types.Automation.Events;
 
 namespace torneTec.Visualization.Instruments
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms.Design.Behavior;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Drawing.Drawing2D;
-using torneTec.Visualization.Common;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Instruments.Properties;
 using System.Drawing.Text;

@@ -62,7 +62,7 @@ namespace torneTec.Visualization.Instruments
             m_DefaultColorManager = new DefaultColorManager();
             // The version field gates which keys are read: a stream with version 1 has no
             // DisplayMode entry, so m_DisplayMode keeps its field default
-            // (multiStateDisplayModeLedTab); a version 0 stream reads none of the state fields.
+            // (MultiStateDisplayModeLedAndText); a version 0 stream reads none of the state fields.
             int version = info.GetInt32("MultiStateDisplayOpEltVersion");
             //Version 2 New Mode Attribute
             if (version >= 2)
@@ -172,7 +172,7 @@ namespace torneTec.Visualization.Instruments
 
         private void InitializeLedProperties(MultiStateLedOpEltReader ledReader)
         {
-            this.DisplayMode = MultiStateDisplayModeConstants.multiStateDisplayModeLed;
+            this.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
 
             // A ratio of 0 is set before the LED settings and intervals are read from the LED
             // reader.
@@ -249,7 +249,7 @@ namespace torneTec.Visualization.Instruments
         {
             // Setting DisplayMode goes through the property setter, so bounds, sound and change
             // events update before the message settings are read.
-            this.DisplayMode = MultiStateDisplayModeConstants.multiStateDisplayModeMessage;
+            this.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeText;
             m_MultiStateGlobalSettings.Text.InitializeFromReader(messageReader.MessageProperties);
 
             m_DefaultState.Message.Text = messageReader.MessageProperties.OffText;
@@ -790,7 +790,7 @@ namespace torneTec.Visualization.Instruments
         internal void UpdateSoundToPlay()
         {
             // acts only if this instrument is visible
-            if (m_DisplayMode != MultiStateDisplayModeConstants.multiStateDisplayModeLed || !((InstrumentCore)this.Owner).IsValid)
+            if (m_DisplayMode != MultiStateDisplayModeConstants.MultiStateDisplayModeCustom || !((InstrumentCore)this.Owner).IsValid)
                 if (this.Instrument == s_InstrumentPlayingSound)
                 {
                     m_SoundPlayer.Stop();
@@ -1033,7 +1033,7 @@ namespace torneTec.Visualization.Instruments
 
         private int m_ActiveIntervalIndex = -1;
 
-        private MultiStateDisplayModeConstants m_DisplayMode = MultiStateDisplayModeConstants.multiStateDisplayModeLedTab;
+        private MultiStateDisplayModeConstants m_DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText;
 
         /// <summary>
         /// NaN means no value has been seen yet; UpdateActiveState uses it to detect the first real

@@ -123,36 +123,36 @@ namespace torneTec.Visualization.Instruments
         /// </remarks>
         internal void CalculateBounds(Rectangle bounds)
         {
-            // Only the LedAndText and TextAndLed modes use the layout settings. The single-part
+            // Only the LedAndText and Custom modes use the layout settings. The single-part
             // modes give that part the whole area and the other part Rectangle.Empty.
             switch (this.Owner.DisplayMode)
             {
-                case MultiStateDisplayModeConstants.Led:
+                case MultiStateDisplayModeConstants.MultiStateDisplayModeLed:
                     m_MultiStateLedSettings.Bounds = bounds;
                     m_MultiStateTextSettings.Bounds = Rectangle.Empty;
                     break;
 
-                case MultiStateDisplayModeConstants.Text:
+                case MultiStateDisplayModeConstants.MultiStateDisplayModeText:
                     m_MultiStateLedSettings.Bounds = Rectangle.Empty;
                     m_MultiStateTextSettings.Bounds = bounds;
                     break;
 
-                case MultiStateDisplayModeConstants.LedAndText:
-                case MultiStateDisplayModeConstants.TextAndLed:
+                case MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText:
+                case MultiStateDisplayModeConstants.MultiStateDisplayModeCustom:
                     // The ratio is a whole-number percent for the text part. Products are divided
                     // by 100 with integer division, which truncates.
                     int value = m_MultiStateLayoutSettings.PercentualTextToLedRatio;
                     var arrangement = m_MultiStateLayoutSettings.Mode;
                     switch (arrangement)
                     {
-                        // Same overlays both parts on the full bounds, and the ratio is not
+                        // Full overlays both parts on the full bounds, and the ratio is not
                         // applied.
-                        case MultiStateLayoutConstants.Same:
+                        case MultiStateLayoutConstants.msstMultiStateLayoutFull:
                             this.m_MultiStateLedSettings.Bounds = bounds;
                             this.m_MultiStateTextSettings.Bounds = bounds;
                             break;
 
-                        case MultiStateLayoutConstants.TextAboveLed:
+                        case MultiStateLayoutConstants.msstMultiStateLayoutTextTop:
                             // The text part must be assigned before the LED part, because the LED
                             // rectangle is placed at the text rectangle's Bottom. Example: bounds
                             // (0,0,100,200) with a ratio of 30 gives text (0,0,100,60) and LED
@@ -175,7 +175,7 @@ namespace torneTec.Visualization.Instruments
                             this.m_MultiStateLedSettings.Bounds = tempvar;
                             break;
 
-                        case MultiStateLayoutConstants.TextRightOfLed:
+                        case MultiStateLayoutConstants.msstMultiStateLayoutTextRight:
                             {
                                 // Here the ratio is the text share, so the LED takes 100 minus the
                                 // ratio. Width 200 at ratio 30 gives an LED width of 140 and text
@@ -195,7 +195,7 @@ namespace torneTec.Visualization.Instruments
                             }
                             break;
 
-                        case MultiStateLayoutConstants.LedRightOfText:
+                        case MultiStateLayoutConstants.msstMultiStateLayoutTextLeft:
                             {
                                 // Width 200 at ratio 30 gives text (0,0,60,h). The LED then starts
                                 // at the text's Right edge with the remaining 140.
@@ -212,7 +212,7 @@ namespace torneTec.Visualization.Instruments
                             }
                             break;
 
-                        case MultiStateLayoutConstants.TextBelowLed:
+                        case MultiStateLayoutConstants.msstMultiStateLayoutTextBottom:
                             {
                                 // The LED sits on top with (100 - ratio) percent of the height.
                                 // The text below gets the rest, starting at the LED's Bottom.

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Security.Permissions;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
-using torneTec.Visualization.Data;
 using torneTec.Visualization.Instruments.MFCDeserialization;
 using torneTec.Visualization.PropertyGrid;
 using torneTec.Common.Automation;

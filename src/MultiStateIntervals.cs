@@ -272,22 +272,22 @@ namespace torneTec.Visualization.Instruments
             {
                 MultiStateInterval perpInterval = AddInterval();
 
-                // For every conversion type except raw-number state streams, each pair is a single
+                // For every conversion type except verbal tables with ranges, each pair is a single
                 // value, so the minimum and the maximum are set to the same number. For example, a
                 // source value of 3 gives the range 3 to 3.
-                if (manager.ConversionType != VaVariableConversionTypeConstants.VTC_StateStreamAsRawNumber)
+                if (manager.ConversionType != VaVariableConversionTypeConstants.conversionTypeTabVerbRanges)
                 {
                     perpInterval.Range.RangeMinSource = Convert.ToDouble(Pair.SourceItem.Value);
                     perpInterval.Range.RangeMaxSource = Convert.ToDouble(Pair.SourceItem.Value);
-                    // With a conversion, the converted side comes from the converted value.
-                    // Without one, the converted range mirrors the source range and the converted
+                    // Without a verbal table, the converted side comes from the converted value.
+                    // With one, the converted range mirrors the source range and the converted
                     // item only supplies the message text.
-                    if (manager.ConversionType != VaVariableConversionTypeConstants.VTC_NoConversion)
+                    if (manager.ConversionType != VaVariableConversionTypeConstants.conversionTypeTabVerb)
                     {
                         perpInterval.Range.RangeMinConverted = Convert.ToDouble(Pair.ConvertedItem.Value);
                         perpInterval.Range.RangeMaxConverted = Convert.ToDouble(Pair.ConvertedItem.Value);
                     }
-                    else if (manager.ConversionType == VaVariableConversionTypeConstants.VTC_NoConversion)
+                    else if (manager.ConversionType == VaVariableConversionTypeConstants.conversionTypeTabVerb)
                     {
                         perpInterval.Range.RangeMinConverted = perpInterval.Range.RangeMinSource;
                         perpInterval.Range.RangeMaxConverted = perpInterval.Range.RangeMaxSource;
@@ -296,7 +296,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    // In raw-number mode the source item is cast to a range item. The cast throws
+                    // In verbal-range mode the source item is cast to a range item. The cast throws
                     // if an item of another type is delivered.
                     perpInterval.Range.RangeMinSource = Convert.ToDouble(((ValueListItemSourceRange)Pair.SourceItem).MinValue);
                     perpInterval.Range.RangeMaxSource = Convert.ToDouble(((ValueListItemSourceRange)Pair.SourceItem).MaxValue);
@@ -360,7 +360,7 @@ namespace torneTec.Visualization.Instruments
             MultiStateDisplayModeConstants oldMode = this.Owner.DisplayMode;
 
             // To avoid nasty exceptions by grid usage and errors, the Property Grid widget definition is hardcoded
-            m_Owner.DisplayMode = MultiStateDisplayModeConstants.VDM_Custom;
+            m_Owner.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
 
             // Unregistering happens before the file is parsed. If parsing fails or the file is
             // empty, the existing intervals stay in the list but are already disposed.
@@ -410,7 +410,7 @@ namespace torneTec.Visualization.Instruments
                             PersistentIntervalList.RemoveRange(0, PersistentIntervalList.Count);
 
                             // show the intervals
-                            m_Owner.DisplayMode = MultiStateDisplayModeConstants.VDM_Custom;
+                            m_Owner.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
                             ((MultiStateDisplayInstrument)m_Owner.Owner).OnObjectChanged();
                         }
                         else
@@ -806,15 +806,15 @@ namespace torneTec.Visualization.Instruments
                 // The grid item type follows the owner's display mode. Any mode other than the
                 // three listed falls back to the custom interface.
                 Type klass = typeof(IPropertyGridIntervalCustom);
-                if (Owner.DisplayMode == MultiStateDisplayModeConstants.VDM_Led)
+                if (Owner.DisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeLed)
                 {
                     klass = typeof(IPropertyGridIntervalLed);
                 }
-                else if (Owner.DisplayMode == MultiStateDisplayModeConstants.VDM_Text)
+                else if (Owner.DisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeText)
                 {
                     klass = typeof(IPropertyGridIntervalText);
                 }
-                else if (Owner.DisplayMode == MultiStateDisplayModeConstants.VDM_LedAndText)
+                else if (Owner.DisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText)
                 {
                     klass = typeof(IPropertyGridIntervalLedAndText);
                 }

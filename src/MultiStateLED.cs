@@ -3,7 +3,6 @@ using System.Drawing;
 using torneTec.Visualization.Automation;
 using System.Runtime.Serialization;
 using System.Diagnostics.CodeAnalysis;
-using torneTec.Visualization.Automation.TypeLibrary;
 using torneTec.Visualization.PropertyGrid;
 using System.ComponentModel;
 using torneTec.Visualization.Instruments.MFCDeserialization;
@@ -12,7 +11,6 @@ using System.Runtime.InteropServices.ComTypes;
 using System.IO;
 using torneTec.Common.Automation.Enums;
 using torneTec.Common.Automation;
-using torneTec.Visualization.Toolkit.DataStore;
 using System.Windows.Forms;
 
 namespace torneTec.Visualization.Instruments

@@ -191,15 +191,15 @@ namespace torneTec.Visualization.Instruments
 		private void UpdateTextAlignment()
 		{
 			if (m_Mode == MultiStateLayoutConstants.msstMultiStateLayoutFull)
-				Owner.Text.Alignment = AlignmentConstants.ciAlignCenter;
+				Owner.Text.Alignment = AlignmentConstants.vicMiddleMiddle;
 			else if (m_Mode == MultiStateLayoutConstants.msstMultiStateLayoutTextBottom)
-				Owner.Text.Alignment = AlignmentConstants.ciAlignBottomLeft;
+				Owner.Text.Alignment = AlignmentConstants.vicMiddleTop;
 			else if (m_Mode == MultiStateLayoutConstants.msstMultiStateLayoutTextTop)
-				Owner.Text.Alignment = AlignmentConstants.ciAlignTopRight;
+				Owner.Text.Alignment = AlignmentConstants.vicMiddleBottom;
 			else if (m_Mode == MultiStateLayoutConstants.msstMultiStateLayoutTextRight)
-				Owner.Text.Alignment = AlignmentConstants.ciAlignCenterLeft;
+				Owner.Text.Alignment = AlignmentConstants.vicLeftMiddle;
 			else if (m_Mode == MultiStateLayoutConstants.msstMultiStateLayoutTextLeft)
-				Owner.Text.Alignment = AlignmentConstants.ciAlignCenterRight;
+				Owner.Text.Alignment = AlignmentConstants.vicRightMiddle;
 		}
 		#endregion
 

@@ -11,8 +11,6 @@ using torneTec.Visualization.Instruments.Properties;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Instruments.MFCDeserialization;
-using torneTec.Visualization.Automation.TypeLibrary;
-using torneTec.Visualization.Toolkit.Common.Utilities;
 
 namespace torneTec.Visualization.Instruments
 {

@@ -7,9 +7,8 @@ using System.Runtime.InteropServices;
 using torneTec.Common;
 using torneTec.Common.CSharp.Design;
 using torneTec.Visualization;
-using torneTec.Visualization.AutomationHelpers;
 using torneTec.Visualization.Instruments;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.Automation;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Instruments.MFCDeserialization;
@@ -50,7 +49,7 @@ namespace torneTec.Visualization.Instruments
         private AlignmentConstants alignment = AlignmentConstants.vicMiddleMiddle;
         /// <summary>
         /// This is the stored flag only; the public Enabled getter also reports false whenever the
-        /// display mode is not picture mode.
+        /// display mode is not custom mode.
         /// </summary>
         private bool enabled = false;
 

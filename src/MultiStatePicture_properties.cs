@@ -5,17 +5,15 @@ using System.Runtime.InteropServices;
 
 using torneTec.Common.CSharp.Design;
 using torneTec.Visualization;
-using torneTec.Visualization.AutomationHelpers;
 using torneTec.Visualization.Instruments;
 using torneTec.Common.Automation;
 using System.Drawing.Design;
 using torneTec.Visualization.PropertyGrid;
 
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Visualization.Instruments.MFCDeserialization;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Automation;
-using torneTec.Visualization.Utilities;
 using torneTec.Visualization.Automation.Internal;
 
 namespace torneTec.Visualization.Instruments
@@ -386,10 +384,10 @@ namespace torneTec.Visualization.Instruments
         {
             get
             {
-                // In any display mode other than picture, the getter reports false even though the
+                // In any display mode other than custom, the getter reports false even though the
                 // stored flag is unchanged. Because of this, CanDrawPicture blocks drawing in
-                // those modes, and the stored flag comes back once picture mode is selected again.
-                if (OpElt.DisplayMode != MultiStateDisplayModeConstants.vicDisplayModePicture)
+                // those modes, and the stored flag comes back once custom mode is selected again.
+                if (OpElt.DisplayMode != MultiStateDisplayModeConstants.MultiStateDisplayModeCustom)
                     return false;
                 else
                     return this.enabled;
@@ -397,7 +395,7 @@ namespace torneTec.Visualization.Instruments
             set
             {
                 // The comparison is against the stored field, not the getter, so setting a value
-                // while not in picture mode still updates the field.
+                // while not in custom mode still updates the field.
                 if (this.enabled != value)
                 {
                     this.enabled = value;

@@ -26,7 +26,7 @@ namespace torneTec.Visualization.Instruments
     public class MultiStateTextSettings : IViMultiStateTextSettings, IMultiStateTextSettingsInternal, ISerializable, INotifyPropertyChanged, IDeserializationCallback
     {
         private STAInvoker m_STAInvoker = new STAInvoker();
-        private AlignmentConstants m_AlignmentConstants = AlignmentConstants.Center;
+        private AlignmentConstants m_AlignmentConstants = AlignmentConstants.vicMiddleMiddle;
         private Boolean m_DisplayValue;
         private TextFontWrapper m_Font;
         private Boolean m_WordWrap;

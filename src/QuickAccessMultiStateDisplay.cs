@@ -246,9 +246,9 @@ namespace torneTec.Visualization.Instruments
                     // nothing, so every property is hidden.
                     switch (mode)
                     {
-                        // In message mode, DefaultText and DefaultState are left out and
+                        // In LED mode, DefaultText and DefaultState are left out and
                         // DefaultColor stays visible.
-                        case MultiStateDisplayModeConstants.MultiStateDisplayMessage:
+                        case MultiStateDisplayModeConstants.MultiStateDisplayModeLed:
                             // These names must match the property names of
                             // QuickAccessMultiStateDisplay exactly. A renamed property would stop
                             // being filtered.
@@ -258,25 +258,25 @@ namespace torneTec.Visualization.Instruments
                             }
                             break;
 
-                        // In color mode, DefaultColor and DefaultState are left out and
+                        // In text mode, DefaultColor and DefaultState are left out and
                         // DefaultText stays visible.
-                        case MultiStateDisplayModeConstants.MultiStateDisplayColor:
+                        case MultiStateDisplayModeConstants.MultiStateDisplayModeText:
                             if (p.Name != "DefaultColor" && p.Name != "DefaultState")
                             {
                                 pd.Add(p);
                             }
                             break;
-                        // In message-and-color mode, both DefaultColor and DefaultText are shown
+                        // In LED-and-text mode, both DefaultColor and DefaultText are shown
                         // and only DefaultState is left out.
-                        case MultiStateDisplayModeConstants.MultiStateDisplayMessageAndColor:
+                        case MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText:
                             if (p.Name != "DefaultState")
                             {
                                 pd.Add(p);
                             }
                             break;
-                        // In the none mode, DefaultState stays visible and both DefaultColor and
+                        // In custom mode, DefaultState stays visible and both DefaultColor and
                         // DefaultText are left out.
-                        case MultiStateDisplayModeConstants.MultiStateDisplayNone:
+                        case MultiStateDisplayModeConstants.MultiStateDisplayModeCustom:
                             if (p.Name != "DefaultColor" && p.Name != "DefaultText")
                             {
                                 pd.Add(p);

@@ -11,10 +11,8 @@ using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
 using torneTec.Common.Interop.Win32Native;
 using torneTec.Visualization.Instruments.MFCDeserialization;
-using torneTec.Visualization.Instruments.MFCSerialization;
 using torneTec.Visualization.Layouter;
 using torneTec.Visualization.PropertyGrid;
-using torneTec.Serialization;
 using torneTec.Visualization.Instruments.Properties;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
@@ -510,7 +508,7 @@ namespace torneTec.Visualization.Instruments
 
                 // The stored flag is kept, but it reads as false in any other display mode. This
                 // getter throws if the operating element cannot be reached.
-                if (this.OpElt.DisplayMode != MultiStateDisplayModeConstants.Sound)
+                if (this.OpElt.DisplayMode != MultiStateDisplayModeConstants.MultiStateDisplayModeCustom)
                 {
                     enabled = false;
                 }

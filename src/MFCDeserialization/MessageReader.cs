@@ -1,4 +1,3 @@
-using torneTec.Serialization;
 
 namespace torneTec.Visualization.Instruments.MFCDeserialization
 {

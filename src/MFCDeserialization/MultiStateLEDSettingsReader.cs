@@ -1,6 +1,4 @@
 using System.Runtime.InteropServices.ComTypes;
-using torneTec.Runtime.InteropServices;
-using MCD;
 using System.Drawing;
 using torneTec.Common.Automation.Enums;
 

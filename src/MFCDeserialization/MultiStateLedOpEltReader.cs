@@ -1,5 +1,3 @@
-using torneTec.Common.Misc;
-using torneTec.Visualization.Deserialization;
 using torneTec.Visualization.Instruments;
 
 namespace torneTec.Visualization.Instruments.MFCDeserialization

@@ -1,0 +1,237 @@
+// Stand-in of the host framework: the variable manager through which an instrument reads its signal.
+using System;
+using System.Collections.Generic;
+using torneTec.Common.VariableAccessLib;
+
+namespace torneTec.Visualization
+{
+    public enum ValueConversionMode
+    {
+        valueConversionModeNone,
+        SourceValue,
+        Automatic
+    }
+
+    [Serializable]
+    public abstract class VariableManagerBase
+    {
+        public delegate void ValueConversionModeChangedEventHandler(ValueConversionMode mode);
+
+        [field: NonSerialized]
+        public event ValueConversionModeChangedEventHandler ValueConversionModeChanged;
+
+        private ValueConversionMode m_ValueConversionMode = ValueConversionMode.valueConversionModeNone;
+
+        public ValueConversionMode ValueConversionMode
+        {
+            get { return m_ValueConversionMode; }
+            set
+            {
+                if (m_ValueConversionMode != value)
+                {
+                    m_ValueConversionMode = value;
+                    ValueConversionModeChanged?.Invoke(value);
+                }
+            }
+        }
+    }
+
+    // The host connects a variable (with its conversion) and sets the measured raw value; NaN means no value.
+    [Serializable]
+    public class VariableManager : VariableManagerBase, IValueAccessAsDouble
+    {
+        [Serializable]
+        private class VariableInfo : IVaVariableInfo
+        {
+            private readonly string m_UniqueName;
+
+            public VariableInfo(string uniqueName)
+            {
+                m_UniqueName = uniqueName;
+            }
+
+            public string UniqueName
+            {
+                get { return m_UniqueName; }
+            }
+        }
+
+        [field: NonSerialized]
+        public event EventHandler ValueChanged;
+
+        [field: NonSerialized]
+        public event EventHandler VariableChanged;
+
+        private VariableInfo m_Variable;
+        private VaVariableConversionTypeConstants m_ConversionType = VaVariableConversionTypeConstants.conversionTypeNone;
+        private double m_Factor = 1.0;
+        private double m_Offset = 0.0;
+        private ValuePairListItem[] m_ValuePairList = new ValuePairListItem[0];
+        private double m_RawValue = double.NaN;
+        private string m_NoValueString = "---";
+
+        public bool IsConnected
+        {
+            get { return m_Variable != null; }
+        }
+
+        public bool Enabled
+        {
+            get { return IsConnected; }
+        }
+
+        public VaVariableConversionTypeConstants ConversionType
+        {
+            get { return m_ConversionType; }
+        }
+
+        public ValuePairListItem[] ValuePairList
+        {
+            get { return m_ValuePairList; }
+        }
+
+        public string NoValueString
+        {
+            get { return m_NoValueString; }
+            set { m_NoValueString = value; }
+        }
+
+        public double RawValue
+        {
+            get { return m_RawValue; }
+            set
+            {
+                if (!m_RawValue.Equals(value))
+                {
+                    m_RawValue = value;
+                    ValueChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        // The value as displayed: the converted value of a linear conversion, otherwise the raw value; null = no value.
+        public object Value
+        {
+            get
+            {
+                if (!IsConnected || double.IsNaN(m_RawValue))
+                {
+                    return null;
+                }
+                return Convert(m_RawValue);
+            }
+        }
+
+        // Ranges compare against their converted bounds in SourceValue mode, else against the source bounds.
+        double IValueAccessAsDouble.Value
+        {
+            get
+            {
+                if (!IsConnected || double.IsNaN(m_RawValue))
+                {
+                    return double.NaN;
+                }
+                return ValueConversionMode == ValueConversionMode.SourceValue ? Convert(m_RawValue) : m_RawValue;
+            }
+        }
+
+        public IVaVariableInfo GetVariableInfo()
+        {
+            return m_Variable;
+        }
+
+        public void Connect(string uniqueName)
+        {
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeNone, 1.0, 0.0, new ValuePairListItem[0]);
+        }
+
+        public void ConnectLinear(string uniqueName, double factor, double offset)
+        {
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeComputationFormulaLinear, factor, offset, new ValuePairListItem[0]);
+        }
+
+        // Verbal value table: each source value maps to a text.
+        public void ConnectValueTable(string uniqueName, IEnumerable<KeyValuePair<double, string>> table)
+        {
+            List<ValuePairListItem> pairs = new List<ValuePairListItem>();
+            foreach (KeyValuePair<double, string> entry in table)
+            {
+                pairs.Add(new ValuePairListItem(new ValueListItem(entry.Key, entry.Key.ToString()), new ValueListItem(entry.Value, entry.Value)));
+            }
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeTabVerb, 1.0, 0.0, pairs.ToArray());
+        }
+
+        // Verbal ranges: each source range min..max maps to a text.
+        public void ConnectValueRanges(string uniqueName, IEnumerable<Tuple<double, double, string>> ranges)
+        {
+            List<ValuePairListItem> pairs = new List<ValuePairListItem>();
+            foreach (Tuple<double, double, string> range in ranges)
+            {
+                string source = range.Item1 + ".." + range.Item2;
+                pairs.Add(new ValuePairListItem(new ValueListItemSourceRange(range.Item1, range.Item2, source), new ValueListItem(range.Item3, range.Item3)));
+            }
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeTabVerbRanges, 1.0, 0.0, pairs.ToArray());
+        }
+
+        public void Disconnect()
+        {
+            SetVariable(null, VaVariableConversionTypeConstants.conversionTypeNone, 1.0, 0.0, new ValuePairListItem[0]);
+        }
+
+        private void SetVariable(string uniqueName, VaVariableConversionTypeConstants type, double factor, double offset, ValuePairListItem[] pairs)
+        {
+            m_Variable = uniqueName == null ? null : new VariableInfo(uniqueName);
+            m_ConversionType = type;
+            m_Factor = factor;
+            m_Offset = offset;
+            m_ValuePairList = pairs;
+            VariableChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public bool IsCalculateConvertedValuesPossible
+        {
+            get { return IsLinear; }
+        }
+
+        public bool IsCalculateSourceValuesPossible
+        {
+            get { return IsLinear && m_Factor != 0.0; }
+        }
+
+        private bool IsLinear
+        {
+            get
+            {
+                return m_ConversionType == VaVariableConversionTypeConstants.conversionTypeNone
+                    || m_ConversionType == VaVariableConversionTypeConstants.conversionTypeComputationFormulaLinear;
+            }
+        }
+
+        public void CalculateConvertedValues(double[] values)
+        {
+            if (IsCalculateConvertedValuesPossible)
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    values[i] = Convert(values[i]);
+                }
+            }
+        }
+
+        public void CalculateSourceValues(double[] values)
+        {
+            if (IsCalculateSourceValuesPossible)
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    values[i] = (values[i] - m_Offset) / m_Factor;
+                }
+            }
+        }
+
+        private double Convert(double raw)
+        {
+            return raw * m_Factor + m_Offset;
+        }
+    }
+}
