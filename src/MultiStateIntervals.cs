@@ -362,13 +362,6 @@ namespace torneTec.Visualization.Instruments
             // To avoid nasty exceptions by grid usage and errors, the Property Grid widget definition is hardcoded
             m_Owner.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
 
-            // Unregistering happens before the file is parsed. If parsing fails or the file is
-            // empty, the existing intervals stay in the list but are already disposed.
-            if (m_MultiStateIntervalList.Count > 0)
-            {
-                UnregisterEvents();
-            }
-
             List<MultiStateInterval> PersistentIntervalList = new List<MultiStateInterval>();
 
             try

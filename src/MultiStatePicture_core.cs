@@ -170,10 +170,8 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         internal string GetPropertiesAsString()
         {
-            // The format is "visible,path,style,alignment", for example "1,pic.bmp,2,4". Field 0
-            // is the picture's live Visible value and not the enabled flag, yet
-            // SetPropertiesAsString reads it back as Enabled.
-            string str = picture.Visible ? "1" : "0";
+            // The format is "enabled,path,style,alignment", for example "1,pic.bmp,2,4".
+            string str = this.enabled ? "1" : "0";
             // The path is converted relative to the working root of the owner three levels up
             // before saving, so that a saved file can be moved along with that root.
             str += "," + PathConversionHelper.GetPathForSaving(this.Owner.Owner.Owner.WorkingRoot, this.picture.PicturePath);
