@@ -451,7 +451,7 @@ namespace torneTec.Visualization.Instruments
         {
             // Validation runs on every keystroke, and focus stays on the box while the input is
             // invalid.
-            if (this.Validate() == false)
+            if (this.ValidateChildren() == false)
                 ((Control)sender).Focus();
         }
 
