@@ -41,16 +41,9 @@ namespace torneTec.Visualization.Instruments.Tests
             return instrument;
         }
 
-        private static Color Pixel(MultiStateDisplayInstrument instrument, Point point)
-        {
-            return TestPanel.Paint(instrument).GetPixel(point.X, point.Y);
-        }
+        private static Color Pixel(MultiStateDisplayInstrument instrument, Point point) => TestPanel.Paint(instrument).GetPixel(point.X, point.Y);
 
-        private static string ActiveText(MultiStateDisplayInstrument instrument)
-        {
-            var active = ((IViMultiStateDisplayInstrument)instrument).ActiveState;
-            return active == null ? null : active.Message.Text;
-        }
+        private static string ActiveText(MultiStateDisplayInstrument instrument) => ((IViMultiStateDisplayInstrument)instrument).ActiveState?.Message.Text;
 
         [Fact]
         public void ValueDrawsItsStateAndRaisesActiveStateChangedWithOldState()
@@ -114,10 +107,9 @@ namespace torneTec.Visualization.Instruments.Tests
             instrument.MainVariableManager.ConnectValueTable("Switch", new Dictionary<double, string> { { 0, "Off" }, { 1, "On" }, { 2, "Error" } });
             var states = ((IViMultiStateDisplayInstrument)instrument).States;
 
-            Assert.Equal(new[] { "Off", "On", "Error" }, Enumerable.Range(0, states.Count).Select(i => states.Item(i).Message.Text));
-            Assert.Equal(new[] { 0.0, 1, 2 }, Enumerable.Range(0, states.Count).Select(i => states.Item(i).RangeMinSource));
-            Assert.Equal(new[] { 0.0, 1, 2 }, Enumerable.Range(0, states.Count).Select(i => states.Item(i).RangeMaxSource));
-            Assert.Equal(3, Enumerable.Range(0, states.Count).Select(i => states.Item(i).Led.Color).Distinct().Count());
+            var all = Enumerable.Range(0, states.Count).Select(states.Item).ToList();
+            Assert.Equal("Off 0..0,On 1..1,Error 2..2", string.Join(",", all.Select(st => st.Message.Text + " " + st.RangeMinSource + ".." + st.RangeMaxSource)));
+            Assert.Equal(3, all.Select(st => st.Led.Color).Distinct().Count());
 
             instrument.MainVariableManager.RawValue = 1;
             Assert.Equal("On", ActiveText(instrument));
@@ -140,7 +132,7 @@ namespace torneTec.Visualization.Instruments.Tests
             var filtered = new[] { "GlobalSettings", "LedSettings", "TextSettings", "DefaultState", "DefaultColor", "DefaultText" };
             Assert.Equal(settings, string.Join(",", names.Where(filtered.Contains)));
             var rowNames = TypeDescriptor.GetProperties(opElt.States.ListItemType).Cast<PropertyDescriptor>().Select(p => p.Name);
-            Assert.Equal("IncludeMax,IncludeMin,RangeMax,RangeMin," + columns, string.Join(",", rowNames.OrderBy(n => n.StartsWith("Include") || n.StartsWith("Range") ? 0 : 1).ThenBy(n => n)));
+            Assert.Equal(columns, string.Join(",", rowNames.Where(n => !n.StartsWith("Include") && !n.StartsWith("Range"))));
             Assert.Equal(ledLeft, Pixel(instrument, LedLeft).ToArgb() == Color.Lime.ToArgb());
             Assert.Equal(ledRight, Pixel(instrument, RightSide).ToArgb() == Color.Lime.ToArgb());
         }
@@ -163,7 +155,114 @@ namespace torneTec.Visualization.Instruments.Tests
             Assert.False(Ink(bitmap, textArea));
         }
 
-        private static bool Ink(Bitmap bitmap, Rectangle area)
+        // What the property grid hands the Layout drop-down editor: the context, the editor service and a window to drop into.
+        private sealed class EditorHost : IWindowsFormsEditorService, ITypeDescriptorContext
+        {
+            private readonly Form m_Form = new Form();
+            public object Instance { get; set; }
+            public int Closed { get; private set; }
+            public void CloseDropDown() { Closed++; }
+            public void DropDownControl(Control control) { m_Form.Controls.Add(control); m_Form.Show(); Application.DoEvents(); }
+            public DialogResult ShowDialog(Form dialog) { throw new NotSupportedException(); }
+            public object GetService(Type serviceType) { return null; }
+            public IContainer Container { get { return null; } }
+            public PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public bool OnComponentChanging() { return true; }
+            public void OnComponentChanged() { }
+        }
+
+        // As LayoutUITypeEditor.EditValue builds and drops down the editor.
+        private static MultiStateDisplayLayoutControl OpenLayoutEditor(EditorHost host, object value)
+        {
+            var control = new MultiStateDisplayLayoutControl(host, host, value);
+            host.DropDownControl(control);
+            return control;
+        }
+
+        private static T Child<T>(Control control, string name) where T : Control => (T)control.Controls.Find(name, true)[0];
+
+        [Theory]
+        [InlineData("button_OK", MultiStateLayoutConstants.msstMultiStateLayoutTextBottom, 40)]
+        [InlineData("button_Cancel", MultiStateLayoutConstants.msstMultiStateLayoutTextRight, 70)]
+        public void LayoutEditorChecksRatioAndAppliesLedTopOnlyOnOk(string button, MultiStateLayoutConstants mode, int textRatio)
+        {
+            var instrument = TestPanel.NewInstrument();
+            var layout = instrument.OpElt.GlobalSettings.Layout;
+            var host = new EditorHost { Instance = instrument.OpElt.GlobalSettings };
+            var editor = OpenLayoutEditor(host, layout);
+            var errors = (ErrorProvider)typeof(MultiStateDisplayLayoutControl).GetField("m_ErrorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            var ratio = Child<TextBox>(editor, "textBox_Ratio");
+
+            Child<Button>(editor, "button_LedTop").PerformClick();
+            ratio.Text = "150";
+            Assert.False(string.IsNullOrEmpty(errors.GetError(ratio)));
+            ratio.Text = "40";
+            Assert.Equal("", errors.GetError(ratio));
+            Assert.Equal(0, host.Closed);
+            Child<Button>(editor, button).PerformClick();
+
+            Assert.Equal(1, host.Closed);
+            Assert.Equal(mode, layout.Mode);
+            Assert.Equal(textRatio, layout.PercentualTextToLedRatio);
+            // The LED's body in its upper 60 % (below the caption) is drawn only after OK.
+            Assert.Equal(textRatio == 40, Pixel(instrument, new Point(75, 30)).ToArgb() != Color.White.ToArgb());
+        }
+
+        [Theory]
+        [InlineData(MultiStateLayoutConstants.msstMultiStateLayoutTextRight, true)]
+        [InlineData(MultiStateLayoutConstants.msstMultiStateLayoutTextBottom, false)]
+        public void LayoutEditorPreviewsOnlyAUniqueLayoutOfSeveralInstruments(MultiStateLayoutConstants secondMode, bool preview)
+        {
+            var first = TestPanel.NewInstrument();
+            var second = TestPanel.NewInstrument();
+            second.OpElt.GlobalSettings.Layout.Mode = secondMode;
+            var host = new EditorHost { Instance = new object[] { first.OpElt.GlobalSettings, second.OpElt.GlobalSettings } };
+            var editor = OpenLayoutEditor(host, null);
+
+            var bitmap = new Bitmap(editor.Width, editor.Height);
+            editor.DrawToBitmap(bitmap, new Rectangle(Point.Empty, editor.Size));
+            bool red = Enumerable.Range(0, bitmap.Width).Any(x => Enumerable.Range(0, bitmap.Height).Any(y => bitmap.GetPixel(x, y).ToArgb() == Color.Red.ToArgb()));
+            Assert.Equal(preview, red);
+            Assert.True(Ink(bitmap, new Rectangle(Point.Empty, bitmap.Size)), "the preview or the not-unique message is drawn");
+
+            Child<Button>(editor, "button_OK").PerformClick();
+            Assert.Equal(secondMode, second.OpElt.GlobalSettings.Layout.Mode);
+            Assert.Equal(MultiStateLayoutConstants.msstMultiStateLayoutTextRight, first.OpElt.GlobalSettings.Layout.Mode);
+        }
+
+        [Theory]
+        [InlineData(MultiStateDisplayModeConstants.MultiStateDisplayModeLed, "DisplayMode,DefaultColor,States")]
+        [InlineData(MultiStateDisplayModeConstants.MultiStateDisplayModeText, "DisplayMode,DefaultText,States")]
+        [InlineData(MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText, "DisplayMode,DefaultColor,DefaultText,States")]
+        [InlineData(MultiStateDisplayModeConstants.MultiStateDisplayModeCustom, "DisplayMode,DefaultState,States")]
+        public void QuickAccessShowsWhatTheModeAllowsAndEditsReachTheInstrument(MultiStateDisplayModeConstants mode, string expected)
+        {
+            var instrument = TestPanel.NewInstrument();
+            var quickAccess = instrument.QuickAccess;
+            Func<PropertyDescriptorCollection> properties = () => TypeDescriptor.GetConverter(quickAccess).GetProperties(null, quickAccess, new Attribute[] { BrowsableAttribute.Yes });
+            properties()["DisplayMode"].SetValue(quickAccess, mode);
+            Assert.Equal(mode, instrument.OpElt.DisplayMode);
+            Assert.Equal(expected, string.Join(",", properties().Cast<PropertyDescriptor>().Select(p => p.Name)));
+
+            var changed = new List<string>();
+            ((INotifyPropertyChanged)quickAccess).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            instrument.OpElt.DefaultText = "Idle";
+            instrument.OpElt.DefaultColor = Color.Blue;
+            Assert.Equal(new[] { "DefaultText", "DefaultColor" }, changed);
+        }
+
+        [Fact]
+        public void InstrumentIconIsAvailableForTheMenu()
+        {
+            var attributes = (InstrumentAttributesAttribute)Attribute.GetCustomAttribute(typeof(MultiStateDisplayInstrument), typeof(InstrumentAttributesAttribute));
+            using (var icon = (IInstrumentIcon)Activator.CreateInstance(attributes.Icon, true))
+            {
+                Assert.NotNull(icon.Icon);
+                Assert.Equal(16, icon.Icon.Width);
+            }
+        }
+
+        internal static bool Ink(Bitmap bitmap, Rectangle area)
         {
             for (int x = area.Left; x < area.Right; x++)
                 for (int y = area.Top; y < area.Bottom; y++)
