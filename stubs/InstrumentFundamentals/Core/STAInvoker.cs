@@ -15,8 +15,13 @@ namespace torneTec.Common.Automation
         public delegate void STACallWrapperVoid();
         public delegate void STACallWrapperVoid<T>(T arg);
 
+        // One hidden control per UI thread: Control.Invoke runs a call on the thread that created the control
+        // (Mono's WindowsFormsSynchronizationContext sends to the first thread that used Windows Forms).
+        [ThreadStatic]
+        private static Control s_ThreadControl;
+
         [NonSerialized]
-        private SynchronizationContext m_Context;
+        private Control m_Control;
         [NonSerialized]
         private Thread m_Thread;
 
@@ -36,14 +41,19 @@ namespace torneTec.Common.Automation
         {
             if (SynchronizationContext.Current is WindowsFormsSynchronizationContext)
             {
-                m_Context = SynchronizationContext.Current;
+                if (s_ThreadControl == null)
+                {
+                    s_ThreadControl = new Control();
+                    s_ThreadControl.CreateControl();
+                }
+                m_Control = s_ThreadControl;
                 m_Thread = Thread.CurrentThread;
             }
         }
 
         public bool InvokeRequired
         {
-            get { return m_Context != null && m_Thread != Thread.CurrentThread && m_Thread.IsAlive; }
+            get { return m_Control != null && m_Thread != Thread.CurrentThread && m_Thread.IsAlive; }
         }
 
         public T Call<T>(STACallWrapper<T> call)
@@ -79,7 +89,7 @@ namespace torneTec.Common.Automation
                 return;
             }
             Exception error = null;
-            m_Context.Send(state =>
+            m_Control.Invoke(new MethodInvoker(() =>
             {
                 try
                 {
@@ -89,7 +99,7 @@ namespace torneTec.Common.Automation
                 {
                     error = ex;
                 }
-            }, null);
+            }));
             if (error != null)
             {
                 ExceptionDispatchInfo.Capture(error).Throw();
