@@ -1,6 +1,9 @@
 using System.Drawing;
 using torneTec.Visualization.Instruments;
 
+// The framework keeps one error list for all instruments: tests that count errors must not interleave.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace torneTec.Visualization.Instruments.Tests
 {
     // Places instruments as the host does: on a panel, created through the framework lifecycle.
