@@ -142,10 +142,9 @@ namespace torneTec.Visualization.Instruments
         #region Public Methods
 
         /// <summary>
-        /// Static, so once one element has read the working root every element in the process
-        /// returns that same value.
+        /// The working root of this element's host, read once it is available.
         /// </summary>
-        private static string workingRoot = String.Empty;
+        private string workingRoot = String.Empty;
 
         /// <summary>
         /// Returns the classname of the instrument

@@ -608,11 +608,13 @@ namespace torneTec.Visualization.Instruments
             }
             set
             {
-                // Resetting the bytes first makes sure stale data is not written if the new file
-                // cannot be read.
+                // Resetting the bytes and the temporary copy first makes sure stale data is neither
+                // written nor played if the new file cannot be read.
                 if (m_Path == null || !m_Path.Equals(value))
                 {
                     m_BinarySoundStream = null;
+                    ClearTemporaryFile();
+                    m_TemporaryPath = string.Empty;
                     m_Path = value;
                     // The displayed name is taken before embedding swaps m_Path for the temporary
                     // path.

@@ -4,7 +4,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
+using torneTec.Common;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.MFCDeserialization;
@@ -26,6 +28,8 @@ namespace torneTec.Visualization
         private bool m_Embedded;
         private byte[] m_EmbeddedData;
         private Rectangle m_Extent;
+        [NonSerialized]
+        private string m_FullPath;
 
         public InstrumentRoot Owner
         {
@@ -118,6 +122,21 @@ namespace torneTec.Visualization
                 attributes.SetColorMatrix(gray);
                 DrawImage(e.Graphics, attributes);
             }
+        }
+
+        // The path is saved relative to the owner's working root, if it lies under it.
+        [OnSerializing]
+        private void OnSerializing(StreamingContext context)
+        {
+            m_FullPath = m_PicturePath;
+            IEnvironmentInfo environment = m_Owner == null ? null : m_Owner.GetClientComponent<IEnvironmentInfo>();
+            m_PicturePath = PathConversionHelper.GetPathForSaving(environment == null ? null : environment.WorkingRoot, m_PicturePath);
+        }
+
+        [OnSerialized]
+        private void OnSerialized(StreamingContext context)
+        {
+            m_PicturePath = m_FullPath;
         }
 
         public void InitializeFromReader(PictureReader reader)
