@@ -721,10 +721,10 @@ namespace torneTec.Visualization.Instruments
             // value.
             double currentValue = ((IValueAccessAsDouble)m_VariableManager).Value;
             
-            // A change from NaN to a number forces a repaint and sound update even when the state
+            // A change between NaN and a number forces a repaint and sound update even when the state
             // index does not change, for example when the value arrives and still maps to the
             // default state.
-            if (Double.IsNaN(m_LastValue) && !Double.IsNaN(currentValue))
+            if (Double.IsNaN(m_LastValue) != Double.IsNaN(currentValue))
             {
                 forceInvalidation = true;
             }

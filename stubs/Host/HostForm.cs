@@ -60,6 +60,63 @@ namespace torneTec.Visualization.Host
             }
         }
 
+        // A read-only property with an editor, which the host's grid opens too: the editor changes the value in place.
+        private class InPlaceEditedProperty : PropertyDescriptor
+        {
+            private readonly PropertyDescriptor m_Inner;
+
+            public InPlaceEditedProperty(PropertyDescriptor inner)
+                : base(inner)
+            {
+                m_Inner = inner;
+            }
+
+            public override Type ComponentType { get { return m_Inner.ComponentType; } }
+            public override bool IsReadOnly { get { return false; } }
+            public override Type PropertyType { get { return m_Inner.PropertyType; } }
+            public override bool CanResetValue(object component) { return false; }
+            public override object GetValue(object component) { return m_Inner.GetValue(component); }
+            public override void ResetValue(object component) { }
+            public override bool ShouldSerializeValue(object component) { return false; }
+
+            public override void SetValue(object component, object value)
+            {
+                OnValueChanged(component, EventArgs.Empty);
+            }
+        }
+
+        private class InPlaceEditProvider : TypeDescriptionProvider
+        {
+            private class Descriptor : CustomTypeDescriptor
+            {
+                public Descriptor(ICustomTypeDescriptor parent)
+                    : base(parent)
+                {
+                }
+
+                public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
+                {
+                    return new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>()
+                        .Select(p => p.IsReadOnly && p.GetEditor(typeof(System.Drawing.Design.UITypeEditor)) != null ? new InPlaceEditedProperty(p) : p).ToArray());
+                }
+
+                public override PropertyDescriptorCollection GetProperties()
+                {
+                    return GetProperties(null);
+                }
+            }
+
+            public InPlaceEditProvider(TypeDescriptionProvider parent)
+                : base(parent)
+            {
+            }
+
+            public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
+            {
+                return new Descriptor(base.GetTypeDescriptor(objectType, instance));
+            }
+        }
+
         private class Canvas : Panel
         {
             public Canvas()
@@ -85,6 +142,7 @@ namespace torneTec.Visualization.Host
         private readonly Canvas m_Canvas = new Canvas();
         private readonly ComboBox m_SignalBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 140 };
         private readonly TextBox m_ValueBox = new TextBox { Width = 90 };
+        private readonly Label m_RunLabel = new Label { AutoSize = true, Anchor = AnchorStyles.Left };
         // Alphabetical: Mono's grid drops a property whose label equals its category's name (OpElt, "Multi-state display").
         private readonly System.Windows.Forms.PropertyGrid m_Grid = new System.Windows.Forms.PropertyGrid { Dock = DockStyle.Fill, PropertySort = PropertySort.Alphabetical };
         private readonly ListBox m_StatesList = new ListBox { Dock = DockStyle.Top, Height = 140, IntegralHeight = false };
@@ -111,6 +169,7 @@ namespace torneTec.Visualization.Host
             {
                 Tuple.Create(-40.0, 0.0, "Cold"), Tuple.Create(0.0, 60.0, "Normal"), Tuple.Create(60.0, 150.0, "Hot")
             }));
+            ShowExtendedPropertiesExpanded(typeof(MultiStateDisplayInstrument).Assembly);
             BuildControls();
             VisualizationErrorManager.ErrorNotified += OnErrorNotified;
             UpdateControls();
@@ -549,6 +608,26 @@ namespace torneTec.Visualization.Host
             return (InstrumentAttributesAttribute)Attribute.GetCustomAttribute(typeof(MultiStateDisplayInstrument), typeof(InstrumentAttributesAttribute));
         }
 
+        // The host's grid shows the value of an [ExtendedPropertyGrid] property with its own properties and opens the
+        // editor of a read-only property.
+        private static void ShowExtendedPropertiesExpanded(System.Reflection.Assembly assembly)
+        {
+            foreach (Type type in assembly.GetTypes())
+            {
+                foreach (System.Reflection.PropertyInfo property in type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+                {
+                    if (property.IsDefined(typeof(ExtendedPropertyGridAttribute), true) && !TypeDescriptor.GetConverter(property.PropertyType).GetPropertiesSupported())
+                    {
+                        TypeDescriptor.AddAttributes(property.PropertyType, new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
+                    }
+                }
+                if (type.GetProperties().Any(p => !p.CanWrite && p.IsDefined(typeof(EditorAttribute), true)))
+                {
+                    TypeDescriptor.AddProvider(new InPlaceEditProvider(TypeDescriptor.GetProvider(type)), type);
+                }
+            }
+        }
+
         private void AddSignal(string name, Action<VariableManager> connect)
         {
             m_Signals.Add(name, new Signal { Name = name, Connect = connect });
@@ -687,7 +766,7 @@ namespace torneTec.Visualization.Host
             signalBar.Controls.AddRange(new Control[]
             {
                 new Label { Text = "Signal:", AutoSize = true, Anchor = AnchorStyles.Left }, m_SignalBox,
-                new Label { Text = "Value:", AutoSize = true, Anchor = AnchorStyles.Left }, m_ValueBox, setButton, noValueButton
+                new Label { Text = "Value:", AutoSize = true, Anchor = AnchorStyles.Left }, m_ValueBox, setButton, noValueButton, m_RunLabel
             });
 
             m_Canvas.Dock = DockStyle.Fill;
@@ -886,6 +965,8 @@ namespace torneTec.Visualization.Host
             m_StartItem.Enabled = !m_Running;
             m_StopItem.Enabled = m_Running;
             Text = "Multi-State Display host (stand-in) - measurement " + (m_Running ? "running" : "stopped");
+            // Instruments follow values, and build states from a value table when connected, only while active.
+            m_RunLabel.Text = m_Running ? "Measurement running" : "Stopped: Measurement > Start";
             m_UpdatingControls = false;
         }
 

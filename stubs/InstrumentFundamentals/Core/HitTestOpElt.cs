@@ -53,29 +53,34 @@ namespace torneTec.Visualization.Layouter
             info.AddValue("Height", m_Height);
         }
 
+        [Browsable(false)]
         public InstrumentRoot Owner
         {
             get { return m_Owner; }
         }
 
+        [Browsable(false)]
         public int X
         {
             get { return m_X; }
             set { m_X = value; }
         }
 
+        [Browsable(false)]
         public int Y
         {
             get { return m_Y; }
             set { m_Y = value; }
         }
 
+        [Browsable(false)]
         public int Width
         {
             get { return m_Width; }
             set { m_Width = value; }
         }
 
+        [Browsable(false)]
         public int Height
         {
             get { return m_Height; }
@@ -83,6 +88,7 @@ namespace torneTec.Visualization.Layouter
         }
 
         // X, Y, Width and Height are thousandths of the owner's pixel bounds.
+        [Browsable(false)]
         public Rectangle Bounds
         {
             get

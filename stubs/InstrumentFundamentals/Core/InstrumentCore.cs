@@ -1,5 +1,6 @@
 // Stand-in of the host framework: the state every instrument has on a panel (bounds, active, valid, lifecycle events).
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -18,12 +19,14 @@ namespace torneTec.Visualization.Layouter
         // Raised by Invalidate; the host repaints the given area.
         public event InvalidateEventHandler Invalidated;
 
+        [Browsable(false)]
         public bool IsActive
         {
             get { return m_IsActive; }
             protected set { m_IsActive = value; }
         }
 
+        [Browsable(false)]
         public bool IsValid
         {
             get { return m_IsValid; }

@@ -1,4 +1,5 @@
 // Stand-in of the host framework: services an instrument gets from the host (container, errors, colours, global settings).
+using System.ComponentModel;
 using torneTec.Visualization.Layouter;
 
 namespace torneTec.Visualization.Instruments
@@ -13,22 +14,26 @@ namespace torneTec.Visualization.Instruments
         private bool m_Modified;
 
         // Shared by all instruments.
+        [Browsable(false)]
         public GlobalProperties GlobalProperties
         {
             get { return s_GlobalProperties; }
         }
 
+        [Browsable(false)]
         public VisualizationErrorManager VisualizationErrorManager
         {
             get { return s_ErrorManager; }
         }
 
+        [Browsable(false)]
         public ColorProvider ColorProvider
         {
             get { return s_ColorProvider; }
         }
 
         // The panel the instrument is on; set by InstrumentContainer.Add.
+        [Browsable(false)]
         public InstrumentContainer InstrumentContainer
         {
             get { return m_InstrumentContainer; }
@@ -41,6 +46,7 @@ namespace torneTec.Visualization.Instruments
         }
 
         // Set by any change of the instrument; the host clears it after saving.
+        [Browsable(false)]
         public bool Modified
         {
             get { return m_Modified; }

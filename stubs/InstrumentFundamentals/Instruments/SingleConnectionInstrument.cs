@@ -1,6 +1,7 @@
 // Stand-in of the host framework: base of an instrument with one variable connection (lifecycle, paint, serialization).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -256,6 +257,7 @@ namespace torneTec.Visualization.Instruments
         protected abstract QuickAccessBase CreateQuickAccess();
 
         // The object for the host's quick access panel, created on first use.
+        [Browsable(false)]
         public QuickAccessBase QuickAccess
         {
             get
@@ -327,6 +329,7 @@ namespace torneTec.Visualization.Instruments
 
         #region Host-facing state
 
+        [Browsable(false)]
         public VariableManager MainVariableManager
         {
             get { return m_Connection.GetAllVariableManagersInternal()[0]; }
@@ -346,21 +349,25 @@ namespace torneTec.Visualization.Instruments
             }
         }
 
+        [Browsable(false)]
         public string TypeName
         {
             get { return GetType().Name; }
         }
 
+        [Browsable(false)]
         public int UniqueID
         {
             get { return m_UniqueID; }
         }
 
+        [Browsable(false)]
         public bool Selected
         {
             get { return m_Selected; }
         }
 
+        [Browsable(false)]
         public SelectionBorderStyle SelectionBorderStyle
         {
             get { return m_SelectionBorderStyle; }
@@ -371,6 +378,7 @@ namespace torneTec.Visualization.Instruments
             }
         }
 
+        [Browsable(false)]
         public bool IsMainItem
         {
             get { return m_IsMainItem; }
@@ -381,6 +389,7 @@ namespace torneTec.Visualization.Instruments
             }
         }
 
+        [Browsable(false)]
         public bool UseCustomFonts
         {
             get { return m_UseCustomFonts; }
@@ -395,6 +404,7 @@ namespace torneTec.Visualization.Instruments
             }
         }
 
+        [Browsable(false)]
         public bool UseCustomColors
         {
             get { return m_UseCustomColors; }
