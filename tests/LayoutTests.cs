@@ -87,7 +87,7 @@ namespace torneTec.Visualization.Instruments.Tests
         private static string Parts(IViLed l, IViMessage m, IViMultiStatePicture p, IViSound s) =>
             $"|{l.Enabled} {l.Color} {m.Enabled} {m.Text} {m.Color} {p.Enabled} {p.Embedded} {p.Path} {p.Style} {s.Enabled} {s.Path} {s.Embedded} {s.ContinuousPlay}";
 
-        // What a user sees of each instrument (settings, default state, states) and of the panel painted at some values.
+        // What a user sees of each instrument (settings, default state, states) and of the panel painted at some values (none plays the sound).
         private string[] Look()
         {
             var looks = m_Host.Instruments.Cast<IViMultiStateDisplayInstrument>().Select(i =>
@@ -97,7 +97,7 @@ namespace torneTec.Visualization.Instruments.Tests
                 return $"{i.DisplayMode} {g.TextAndLedAlignment.Mode} {g.TextAndLedAlignment.PercentageTextToLedRatio} {g.Text.Alignment} {g.Led.Style}" + Parts(d.Led, d.Message, d.Picture, d.Sound)
                     + string.Concat(States(i).Select(s => Parts(s.Led, s.Message, s.Picture, s.Sound) + $" {s.IncludeMin} {s.RangeMinSource} {s.RangeMaxSource} {s.IncludeMax}"));
             });
-            return looks.Concat(new[] { 0.0, 1, 5, double.NaN }.Select(v =>
+            return looks.Concat(new[] { 0.0, 1, 9, double.NaN }.Select(v =>
             {
                 m_Host.SetSignalValue("Status", v);
                 m_Host.SetSignalValue("Speed", v);
