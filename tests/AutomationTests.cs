@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Automation;
@@ -65,8 +64,15 @@ namespace torneTec.Visualization.Instruments.Tests
         // Runs the body on a worker thread (not the UI thread) and fails instead of hanging.
         private static void OffUiThread(Action body)
         {
-            Task task = Task.Run(body);
-            Assert.True(task.Wait(30000), "automation call did not return");
+            // A thread of its own: Mono's sound player may hold every thread-pool worker.
+            Exception failure = null;
+            var worker = new Thread(() => { try { body(); } catch (Exception e) { failure = e; } });
+            worker.Start();
+            Assert.True(worker.Join(30000), "automation call did not return");
+            if (failure != null)
+            {
+                throw new AggregateException(failure);
+            }
         }
 
         // Whether the painted instrument has a pixel of the colour whose channel (0 = R, 1 = G) dominates.
