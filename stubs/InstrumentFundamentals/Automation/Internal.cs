@@ -1,6 +1,4 @@
 // Stand-in of the host framework: internal capability interfaces implemented by the instrument base class.
-using torneTec.Visualization.Automation;
-
 namespace torneTec.Visualization.Automation.Internal
 {
     public interface IInstrumentCoreInternal

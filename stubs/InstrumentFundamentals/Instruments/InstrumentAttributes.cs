@@ -10,10 +10,7 @@ namespace torneTec.Visualization.Instruments
     {
         public VariableCharacteristicAttribute(params VaVariableCharacteristicsConstants[] characteristics)
         {
-            Characteristics = characteristics;
         }
-
-        public VaVariableCharacteristicsConstants[] Characteristics { get; private set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -21,10 +18,7 @@ namespace torneTec.Visualization.Instruments
     {
         public SupportedDataTypeAttribute(params DSTEnumSupportedDataType[] dataTypes)
         {
-            DataTypes = dataTypes;
         }
-
-        public DSTEnumSupportedDataType[] DataTypes { get; private set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -32,10 +26,7 @@ namespace torneTec.Visualization.Instruments
     {
         public CLRAutomationEventInterfaceAttribute(Type eventInterface)
         {
-            EventInterface = eventInterface;
         }
-
-        public Type EventInterface { get; private set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -43,10 +34,7 @@ namespace torneTec.Visualization.Instruments
     {
         public SupportedSearchCriteriaAttribute(params Type[] criteria)
         {
-            Criteria = criteria;
         }
-
-        public Type[] Criteria { get; private set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -76,10 +64,8 @@ namespace torneTec.Visualization.Instruments
     {
         public InstrumentAttributesAttribute(Type instrumentType)
         {
-            InstrumentType = instrumentType;
         }
 
-        public Type InstrumentType { get; private set; }
         public bool CanRead { get; set; }
         public bool CanWrite { get; set; }
         public bool Hidden { get; set; }

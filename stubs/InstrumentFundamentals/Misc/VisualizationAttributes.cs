@@ -8,10 +8,7 @@ namespace torneTec.Visualization
     {
         public HelpIDAttribute(int id)
         {
-            ID = id;
         }
-
-        public int ID { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -19,10 +16,7 @@ namespace torneTec.Visualization
     {
         public AssignPropertiesDescriptorAttribute(Type descriptorType)
         {
-            DescriptorType = descriptorType;
         }
-
-        public Type DescriptorType { get; }
     }
 
     public class AssignPropertiesDescriptor

@@ -131,10 +131,7 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public SortOrderAttribute(int sortOrder)
         {
-            SortOrder = sortOrder;
         }
-
-        public int SortOrder { get; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -142,10 +139,7 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public DependencyMasterAttribute(string guid)
         {
-            Guid = guid;
         }
-
-        public string Guid { get; }
     }
 
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]
@@ -153,17 +147,6 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public DependencyBindingAttribute(string guid, object value)
         {
-            Guid = guid;
-            Value = value;
-        }
-
-        public string Guid { get; }
-        public object Value { get; }
-
-        // Each instance is distinct so that TypeDescriptor keeps all bindings of a property.
-        public override object TypeId
-        {
-            get { return this; }
         }
     }
 
@@ -172,12 +155,7 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public DependencyInvokeBindingAttribute(string memberName, bool value)
         {
-            MemberName = memberName;
-            Value = value;
         }
-
-        public string MemberName { get; }
-        public bool Value { get; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -195,10 +173,7 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public OwnerDrawCellAttribute(Type cellType)
         {
-            CellType = cellType;
         }
-
-        public Type CellType { get; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -206,10 +181,7 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public EditControlCellAttribute(Type controlType)
         {
-            ControlType = controlType;
         }
-
-        public Type ControlType { get; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -217,10 +189,7 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public TableCellDefaultWidthAttribute(int width)
         {
-            Width = width;
         }
-
-        public int Width { get; }
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -228,9 +197,6 @@ namespace torneTec.Visualization.PropertyGrid
     {
         public UseGlobalSettingsAttribute(string propertyName)
         {
-            PropertyName = propertyName;
         }
-
-        public string PropertyName { get; }
     }
 }

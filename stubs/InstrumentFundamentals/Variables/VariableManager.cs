@@ -64,8 +64,6 @@ namespace torneTec.Visualization
 
         private VariableInfo m_Variable;
         private VaVariableConversionTypeConstants m_ConversionType = VaVariableConversionTypeConstants.conversionTypeNone;
-        private double m_Factor = 1.0;
-        private double m_Offset = 0.0;
         private ValuePairListItem[] m_ValuePairList = new ValuePairListItem[0];
         private double m_RawValue = double.NaN;
         private string m_NoValueString = "---";
@@ -109,7 +107,7 @@ namespace torneTec.Visualization
             }
         }
 
-        // The value as displayed: the converted value of a linear conversion, otherwise the raw value; null = no value.
+        // The measured raw value (no conversion has a formula here); null = no value.
         public object Value
         {
             get
@@ -118,11 +116,11 @@ namespace torneTec.Visualization
                 {
                     return null;
                 }
-                return Convert(m_RawValue);
+                return m_RawValue;
             }
         }
 
-        // Ranges compare against their converted bounds in SourceValue mode, else against the source bounds.
+        // The same value as a double; NaN = no value.
         double IValueAccessAsDouble.Value
         {
             get
@@ -131,7 +129,7 @@ namespace torneTec.Visualization
                 {
                     return double.NaN;
                 }
-                return ValueConversionMode == ValueConversionMode.SourceValue ? Convert(m_RawValue) : m_RawValue;
+                return m_RawValue;
             }
         }
 
@@ -142,12 +140,7 @@ namespace torneTec.Visualization
 
         public void Connect(string uniqueName)
         {
-            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeNone, 1.0, 0.0, new ValuePairListItem[0]);
-        }
-
-        public void ConnectLinear(string uniqueName, double factor, double offset)
-        {
-            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeComputationFormulaLinear, factor, offset, new ValuePairListItem[0]);
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeNone, new ValuePairListItem[0]);
         }
 
         // Verbal value table: each source value maps to a text.
@@ -158,7 +151,7 @@ namespace torneTec.Visualization
             {
                 pairs.Add(new ValuePairListItem(new ValueListItem(entry.Key, entry.Key.ToString()), new ValueListItem(entry.Value, entry.Value)));
             }
-            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeTabVerb, 1.0, 0.0, pairs.ToArray());
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeTabVerb, pairs.ToArray());
         }
 
         // Verbal ranges: each source range min..max maps to a text.
@@ -170,68 +163,39 @@ namespace torneTec.Visualization
                 string source = range.Item1 + ".." + range.Item2;
                 pairs.Add(new ValuePairListItem(new ValueListItemSourceRange(range.Item1, range.Item2, source), new ValueListItem(range.Item3, range.Item3)));
             }
-            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeTabVerbRanges, 1.0, 0.0, pairs.ToArray());
+            SetVariable(uniqueName, VaVariableConversionTypeConstants.conversionTypeTabVerbRanges, pairs.ToArray());
         }
 
         public void Disconnect()
         {
-            SetVariable(null, VaVariableConversionTypeConstants.conversionTypeNone, 1.0, 0.0, new ValuePairListItem[0]);
+            SetVariable(null, VaVariableConversionTypeConstants.conversionTypeNone, new ValuePairListItem[0]);
         }
 
-        private void SetVariable(string uniqueName, VaVariableConversionTypeConstants type, double factor, double offset, ValuePairListItem[] pairs)
+        private void SetVariable(string uniqueName, VaVariableConversionTypeConstants type, ValuePairListItem[] pairs)
         {
             m_Variable = uniqueName == null ? null : new VariableInfo(uniqueName);
             m_ConversionType = type;
-            m_Factor = factor;
-            m_Offset = offset;
             m_ValuePairList = pairs;
             VariableChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        // Only unconverted variables have a formula; it is the identity, so the values stay as they are.
         public bool IsCalculateConvertedValuesPossible
         {
-            get { return IsLinear; }
+            get { return m_ConversionType == VaVariableConversionTypeConstants.conversionTypeNone; }
         }
 
         public bool IsCalculateSourceValuesPossible
         {
-            get { return IsLinear && m_Factor != 0.0; }
-        }
-
-        private bool IsLinear
-        {
-            get
-            {
-                return m_ConversionType == VaVariableConversionTypeConstants.conversionTypeNone
-                    || m_ConversionType == VaVariableConversionTypeConstants.conversionTypeComputationFormulaLinear;
-            }
+            get { return IsCalculateConvertedValuesPossible; }
         }
 
         public void CalculateConvertedValues(double[] values)
         {
-            if (IsCalculateConvertedValuesPossible)
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    values[i] = Convert(values[i]);
-                }
-            }
         }
 
         public void CalculateSourceValues(double[] values)
         {
-            if (IsCalculateSourceValuesPossible)
-            {
-                for (int i = 0; i < values.Length; i++)
-                {
-                    values[i] = (values[i] - m_Offset) / m_Factor;
-                }
-            }
-        }
-
-        private double Convert(double raw)
-        {
-            return raw * m_Factor + m_Offset;
         }
     }
 }
