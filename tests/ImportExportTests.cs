@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Automation;
 using Xunit;
@@ -19,26 +18,16 @@ namespace torneTec.Visualization.Instruments.Tests
 
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private readonly List<string> m_Errors = new List<string>();
-        private readonly Thread m_Thread = Thread.CurrentThread;
 
         public ImportExportTests()
         {
             Directory.CreateDirectory(m_Folder);
-            VisualizationErrorManager.ErrorNotified += OnError;
-        }
-
-        // Errors of tests that run at the same time on other threads are not ours.
-        private void OnError(string message)
-        {
-            if (Thread.CurrentThread == m_Thread)
-            {
-                m_Errors.Add(message);
-            }
+            VisualizationErrorManager.ErrorNotified += m_Errors.Add;
         }
 
         public void Dispose()
         {
-            VisualizationErrorManager.ErrorNotified -= OnError;
+            VisualizationErrorManager.ErrorNotified -= m_Errors.Add;
             Directory.Delete(m_Folder, true);
         }
 

@@ -12,13 +12,6 @@ using Xunit;
 
 namespace torneTec.Visualization.Instruments.Tests
 {
-    // The playing instrument and the error list are process-wide: run alone.
-    [CollectionDefinition("PictureSound", DisableParallelization = true)]
-    public class PictureSoundCollection
-    {
-    }
-
-    [Collection("PictureSound")]
     public class PictureSoundTests : IDisposable
     {
         private class Environment : IEnvironmentInfo

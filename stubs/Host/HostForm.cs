@@ -177,36 +177,6 @@ namespace torneTec.Visualization.Host
 
         #region What tests and the UI call
 
-        public InstrumentContainer Panel
-        {
-            get { return m_Panel; }
-        }
-
-        public Control PanelControl
-        {
-            get { return m_Canvas; }
-        }
-
-        public System.Windows.Forms.PropertyGrid InstrumentGrid
-        {
-            get { return m_Grid; }
-        }
-
-        public ListBox StatesList
-        {
-            get { return m_StatesList; }
-        }
-
-        public System.Windows.Forms.PropertyGrid StateGrid
-        {
-            get { return m_StateGrid; }
-        }
-
-        public System.Windows.Forms.PropertyGrid QuickAccessGrid
-        {
-            get { return m_QuickAccessGrid; }
-        }
-
         // Every error reported by the plug-in or met by the host, in order.
         public List<string> Errors
         {
@@ -215,11 +185,6 @@ namespace torneTec.Visualization.Host
 
         // Off for unattended runs: errors are then only collected in Errors.
         public bool ShowErrorDialogs { get; set; } = true;
-
-        public bool IsMeasurementRunning
-        {
-            get { return m_Running; }
-        }
 
         public string[] SignalNames
         {
