@@ -138,6 +138,7 @@ namespace torneTec.Visualization.Host
         private bool m_UpdatingControls;
         private INotifyListChanged m_ListenedList;
         private INotifyPropertyChanged m_ListenedQuickAccess;
+        private INotifyPropertyChanged m_ListenedGlobalSettings;
 
         private readonly Canvas m_Canvas = new Canvas();
         private readonly ComboBox m_SignalBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 140 };
@@ -751,6 +752,8 @@ namespace torneTec.Visualization.Host
             FlowLayoutPanel stateButtons = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             stateButtons.Controls.AddRange(new Control[] { addButton, removeButton, upButton, downButton, m_ImportButton, m_ExportButton });
             m_StatesList.SelectedIndexChanged += (s, e) => ShowSelectedState();
+            // Mono's grid refreshes when a dialog disables or enables the form, and then shows the state's own properties.
+            m_StateGrid.EnabledChanged += (s, e) => ShowSelectedState();
             m_StateGrid.PropertyValueChanged += (s, e) =>
             {
                 m_Grid.Refresh();
@@ -853,19 +856,8 @@ namespace torneTec.Visualization.Host
                     list.ListChanged += States_ListChanged;
                 }
             }
-            INotifyPropertyChanged quickAccess = first != null ? first.QuickAccess as INotifyPropertyChanged : null;
-            if (m_ListenedQuickAccess != quickAccess)
-            {
-                if (m_ListenedQuickAccess != null)
-                {
-                    m_ListenedQuickAccess.PropertyChanged -= QuickAccess_PropertyChanged;
-                }
-                m_ListenedQuickAccess = quickAccess;
-                if (quickAccess != null)
-                {
-                    quickAccess.PropertyChanged += QuickAccess_PropertyChanged;
-                }
-            }
+            Listen(ref m_ListenedQuickAccess, first != null ? first.QuickAccess as INotifyPropertyChanged : null, QuickAccess_PropertyChanged);
+            Listen(ref m_ListenedGlobalSettings, first != null ? first.OpElt.GlobalSettings : null, GlobalSettings_PropertyChanged);
             m_QuickAccessGrid.SelectedObject = first != null ? first.QuickAccess : null;
             FillStatesList(first != null ? first.OpElt.States : null);
             UpdateControls();
@@ -889,6 +881,36 @@ namespace torneTec.Visualization.Host
         private void QuickAccess_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             m_QuickAccessGrid.Refresh();
+        }
+
+        // An editor that changes the layout in place hands Mono's grid the same object, so the grid keeps the rows' old
+        // text: repaint them, and select the selected row anew to refresh its text box.
+        private void GlobalSettings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            m_Grid.Invalidate(true);
+            GridItem item = m_Grid.SelectedGridItem;
+            if (item != null && item.Parent != null)
+            {
+                m_Grid.SelectedGridItem = item.Parent;
+                m_Grid.SelectedGridItem = item;
+            }
+        }
+
+        // Moves a handler from the object listened to so far to the given one.
+        private static void Listen(ref INotifyPropertyChanged listened, INotifyPropertyChanged source, PropertyChangedEventHandler handler)
+        {
+            if (listened != source)
+            {
+                if (listened != null)
+                {
+                    listened.PropertyChanged -= handler;
+                }
+                listened = source;
+                if (source != null)
+                {
+                    source.PropertyChanged += handler;
+                }
+            }
         }
 
         private void FillStatesList(IPropertyGridBaseList list)
