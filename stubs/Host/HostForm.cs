@@ -371,6 +371,8 @@ namespace torneTec.Visualization.Host
             foreach (MultiStateDisplayInstrument instrument in Instruments)
             {
                 instrument.Activate();
+                // The first sample: the signal's current value, which the host keeps in each manager on it.
+                instrument.MainVariableManager.RawValue = instrument.MainVariableManager.RawValue;
             }
             UpdateControls();
         }

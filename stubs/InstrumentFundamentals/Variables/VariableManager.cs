@@ -36,7 +36,7 @@ namespace torneTec.Visualization
         }
     }
 
-    // The host connects a variable (with its conversion) and sets the measured raw value; NaN means no value.
+    // The host connects a variable (with its conversion) and sets the measured raw value, each set a sample; NaN means no value.
     [Serializable]
     public class VariableManager : VariableManagerBase, IValueAccessAsDouble
     {
@@ -99,11 +99,8 @@ namespace torneTec.Visualization
             get { return m_RawValue; }
             set
             {
-                if (!m_RawValue.Equals(value))
-                {
-                    m_RawValue = value;
-                    ValueChanged?.Invoke(this, EventArgs.Empty);
-                }
+                m_RawValue = value;
+                ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
