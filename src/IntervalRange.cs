@@ -7,6 +7,7 @@ namespace torneTec.Visualization.Instruments
     using torneTec.Visualization.PropertyGrid;
     using System;
     using System.ComponentModel;
+    using System.Globalization;
     using System.Runtime.Serialization;
 
     [Serializable, TypeConverter(typeof(ExpandableObjectConverter))]
@@ -235,7 +236,7 @@ namespace torneTec.Visualization.Instruments
                     // own and are not derived from each other.
                     if (!this.m_Owner.Owner.Owner.VariableIsCompuTab)
                     {
-                        this.m_RangeMaxSource = this.GetSourceValue(this.m_RangeMaxConverted);
+                        this.m_RangeMaxSource = this.GetSourceValue(this.m_RangeMaxConverted, this.m_RangeMaxSource);
                     }
                     this.UpdateActiveState();
                     if (this.m_Owner != null)
@@ -280,7 +281,7 @@ namespace torneTec.Visualization.Instruments
                     }
                     if (!this.m_Owner.Owner.Owner.VariableIsCompuTab)
                     {
-                        this.m_RangeMaxConverted = this.GetConvertedValue(this.m_RangeMaxSource);
+                        this.m_RangeMaxConverted = this.GetConvertedValue(this.m_RangeMaxSource, this.m_RangeMaxConverted);
                     }
                     this.UpdateActiveState();
                     if (this.m_Owner != null)
@@ -326,7 +327,7 @@ namespace torneTec.Visualization.Instruments
                     }
                     if (!this.m_Owner.Owner.Owner.VariableIsCompuTab)
                     {
-                        this.m_RangeMinSource = this.GetSourceValue(this.m_RangeMinConverted);
+                        this.m_RangeMinSource = this.GetSourceValue(this.m_RangeMinConverted, this.m_RangeMinSource);
                     }
                     this.UpdateActiveState();
                     if (this.m_Owner != null)
@@ -370,7 +371,7 @@ namespace torneTec.Visualization.Instruments
                     }
                     if (!this.m_Owner.Owner.Owner.VariableIsCompuTab)
                     {
-                        this.m_RangeMinConverted = this.GetConvertedValue(this.m_RangeMinSource);
+                        this.m_RangeMinConverted = this.GetConvertedValue(this.m_RangeMinSource, this.m_RangeMinConverted);
                     }
                     this.UpdateActiveState();
                     if (this.m_Owner != null)
@@ -420,23 +421,23 @@ namespace torneTec.Visualization.Instruments
         {
             if (mode == ValueConversionMode.Automatic)
             {
-                this.m_RangeMinSource = this.GetSourceValue(this.m_RangeMinConverted);
-                this.m_RangeMaxSource = this.GetSourceValue(this.m_RangeMaxConverted);
+                this.m_RangeMinSource = this.GetSourceValue(this.m_RangeMinConverted, this.m_RangeMinSource);
+                this.m_RangeMaxSource = this.GetSourceValue(this.m_RangeMaxConverted, this.m_RangeMaxSource);
             }
             else
             {
-                this.m_RangeMinConverted = this.GetConvertedValue(this.m_RangeMinSource);
-                this.m_RangeMaxConverted = this.GetConvertedValue(this.m_RangeMaxSource);
+                this.m_RangeMinConverted = this.GetConvertedValue(this.m_RangeMinSource, this.m_RangeMinConverted);
+                this.m_RangeMaxConverted = this.GetConvertedValue(this.m_RangeMaxSource, this.m_RangeMaxConverted);
             }
         }
 
         /// <summary>
-        /// If the manager cannot calculate a source value, the current source maximum is returned
-        /// instead of a value derived from the argument.
+        /// If the manager cannot calculate a source value, the fallback, the current value of the
+        /// bound, is returned instead of a value derived from the argument.
         /// </summary>
-        private double GetSourceValue(double convertedValue)
+        private double GetSourceValue(double convertedValue, double fallback)
         {
-            double num = this.m_RangeMaxSource;
+            double num = fallback;
             if (this.VariableManager.IsCalculateSourceValuesPossible)
             {
                 double[] values = new double[] { convertedValue };
@@ -447,11 +448,11 @@ namespace torneTec.Visualization.Instruments
         }
 
         /// <summary>
-        /// If no conversion is possible, the current converted maximum is returned as the fallback.
+        /// If no conversion is possible, the fallback, the current value of the bound, is returned.
         /// </summary>
-        private double GetConvertedValue(double sourceValue)
+        private double GetConvertedValue(double sourceValue, double fallback)
         {
-            double num = this.m_RangeMaxConverted;
+            double num = fallback;
             if (this.VariableManager.IsCalculateConvertedValuesPossible)
             {
                 double[] values = new double[] { sourceValue };
@@ -483,18 +484,18 @@ namespace torneTec.Visualization.Instruments
                 {
                     // Any opening token other than "[" is read as an exclusive bound.
                     this.IncludeMin = tokens[0] == "[";
-                    this.RangeMinSource = Convert.ToDouble(tokens[1]);
-                    this.RangeMaxSource = Convert.ToDouble(tokens[2]);
+                    this.RangeMinSource = Convert.ToDouble(tokens[1], CultureInfo.InvariantCulture);
+                    this.RangeMaxSource = Convert.ToDouble(tokens[2], CultureInfo.InvariantCulture);
                     this.IncludeMax = tokens[3] == "]";
                     return true;
                 }
                 if (tokens.Length == 6)
                 {
                     this.IncludeMin = tokens[0] == "[";
-                    this.RangeMinSource = Convert.ToDouble(tokens[1]);
-                    this.RangeMinConverted = Convert.ToDouble(tokens[2]);
-                    this.RangeMaxSource = Convert.ToDouble(tokens[3]);
-                    this.RangeMaxConverted = Convert.ToDouble(tokens[4]);
+                    this.RangeMinSource = Convert.ToDouble(tokens[1], CultureInfo.InvariantCulture);
+                    this.RangeMinConverted = Convert.ToDouble(tokens[2], CultureInfo.InvariantCulture);
+                    this.RangeMaxSource = Convert.ToDouble(tokens[3], CultureInfo.InvariantCulture);
+                    this.RangeMaxConverted = Convert.ToDouble(tokens[4], CultureInfo.InvariantCulture);
                     this.IncludeMax = tokens[5] == "]";
                     flag = true;
                 }
@@ -512,10 +513,10 @@ namespace torneTec.Visualization.Instruments
         internal string GetPropertiesAsString()
         {
             string text = this.IncludeMin ? "[" : "(";
-            text = text + "," + this.m_RangeMinSource.ToString();
-            text = text + "," + this.m_RangeMinConverted.ToString();
-            text = text + "," + this.m_RangeMaxSource.ToString();
-            text = text + "," + this.m_RangeMaxConverted.ToString();
+            text = text + "," + this.m_RangeMinSource.ToString(CultureInfo.InvariantCulture);
+            text = text + "," + this.m_RangeMinConverted.ToString(CultureInfo.InvariantCulture);
+            text = text + "," + this.m_RangeMaxSource.ToString(CultureInfo.InvariantCulture);
+            text = text + "," + this.m_RangeMaxConverted.ToString(CultureInfo.InvariantCulture);
             return (text + "," + (this.IncludeMax ? "]" : ")"));
         }
 

@@ -91,6 +91,7 @@ namespace torneTec.Visualization.Instruments
 				{
 					DisabledRenderer.DrawDisabledText(e.Graphics, GetTextToDraw(), font, Owner.Owner.Owner.Owner.ColorProvider.ForegroundDisabledLeftUpUnSelected, Owner.Owner.Owner.Owner.ColorProvider.ForegroundDisabledRightDown, txtBounds, strformat);
 				}
+				strformat.Dispose();
 			}
 		}
 

@@ -56,7 +56,6 @@ namespace torneTec.Visualization.Instruments
 
             //Register keydown event to each button
             button_LEDLeft.KeyDown += new KeyEventHandler(buttonKeyDown);
-            button_LEDLeft.KeyDown += new KeyEventHandler(buttonKeyDown);
             button_LedRight.KeyDown += new KeyEventHandler(buttonKeyDown);
             button_LedTop.KeyDown += new KeyEventHandler(buttonKeyDown);
             button_LedBottom.KeyDown += new KeyEventHandler(buttonKeyDown);
@@ -91,7 +90,7 @@ namespace torneTec.Visualization.Instruments
             // to the message branch.
             if (Enum.IsDefined(typeof(MultiStateLayoutConstants), m_Mode))
             {
-                e.Graphics.FillEllipse(new SolidBrush(Color.Red), drawRect);
+                e.Graphics.FillEllipse(Brushes.Red, drawRect);
 
                 StringFormat style = new StringFormat(StringFormatFlags.FitBlackBox);
                 style.Alignment = StringAlignment.Center;
@@ -99,9 +98,10 @@ namespace torneTec.Visualization.Instruments
                 style.Trimming = StringTrimming.None;
                 // The clip keeps the sample text out of the LED area when the text rectangle is
                 // small.
-                e.Graphics.Clip = new Region(m_TextBounds);
+                e.Graphics.SetClip(m_TextBounds);
                 drawRect = m_TextBounds;
-                e.Graphics.DrawString("xxx", SystemFonts.DefaultFont, new SolidBrush(Color.Black), m_TextBounds, style);
+                e.Graphics.DrawString("xxx", SystemFonts.DefaultFont, Brushes.Black, m_TextBounds, style);
+                style.Dispose();
             }
             else
             {
@@ -110,8 +110,9 @@ namespace torneTec.Visualization.Instruments
                 style.Alignment = StringAlignment.Center;
                 style.LineAlignment = StringAlignment.Center;
                 style.Trimming = StringTrimming.None;
-                e.Graphics.Clip = new Region(drawRect);
-                e.Graphics.DrawString(Resources.MULTISTATEDISPLAY_MODENOTUNIQUE, SystemFonts.DefaultFont, new SolidBrush(Color.Black), drawRect, style);
+                e.Graphics.SetClip(drawRect);
+                e.Graphics.DrawString(Resources.MULTISTATEDISPLAY_MODENOTUNIQUE, SystemFonts.DefaultFont, Brushes.Black, drawRect, style);
+                style.Dispose();
             }
 
             e.Graphics.Restore(gs);
@@ -562,8 +563,11 @@ namespace torneTec.Visualization.Instruments
         {
             m_Mode = 0;
             // PositionTrackBar is not called; this hides the same controls that mode 0 hides
-            // there.
+            // there. The text share is re-applied, so the slider no longer holds an inverted value.
             ShowRatioControls(false);
+            Int32 val;
+            if (Int32.TryParse(textBox_Ratio.Text, out val))
+                UpdateRatio(val);
             CalculateBounds();
         }
 

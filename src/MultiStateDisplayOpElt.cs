@@ -278,7 +278,8 @@ namespace torneTec.Visualization.Instruments
             // The clip is narrowed to this element's bounds so a state cannot paint outside it,
             // and the previous clip is put back after drawing.
             Region oldClipRegion = e.Graphics.Clip;
-            e.Graphics.Clip = new Region(this.Bounds);
+            Region clipRegion = new Region(this.Bounds);
+            e.Graphics.Clip = clipRegion;
 
             MultiStateIntervalBase baseDrawer;
             // decide which State should be drawn
@@ -296,6 +297,8 @@ namespace torneTec.Visualization.Instruments
             baseDrawer.Draw(e);
 
             e.Graphics.Clip = oldClipRegion;
+            clipRegion.Dispose();
+            oldClipRegion.Dispose();
         }
 
         /// <summary>
@@ -632,7 +635,7 @@ namespace torneTec.Visualization.Instruments
         void Owner_Created(object sender, EventArgs e)
         {
             //reset event handler of owners created event
-            ((InstrumentCore)this.Owner).Created += new EventHandler(Owner_Created);
+            ((InstrumentCore)this.Owner).Created -= new EventHandler(Owner_Created);
 
             if (this.environmentInfo == null)
             {
@@ -790,12 +793,14 @@ namespace torneTec.Visualization.Instruments
         {
             // acts only if this instrument is visible
             if (m_DisplayMode != MultiStateDisplayModeConstants.MultiStateDisplayModeCustom || !((InstrumentCore)this.Owner).IsValid)
+            {
                 if (this.Instrument == s_InstrumentPlayingSound)
                 {
                     m_SoundPlayer.Stop();
                     s_InstrumentPlayingSound = null;
-                    return;
                 }
+                return;
+            }
 
             // try to stop playing sound if a new sound will be played
             if (m_SoundPlayer != null && s_InstrumentPlayingSound != null && this.Instrument == s_InstrumentPlayingSound)

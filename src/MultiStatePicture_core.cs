@@ -287,10 +287,9 @@ namespace torneTec.Visualization.Instruments
             get
             {
                 bool retVal = false;
-                // The owner cast and the VariableManager access run before the OpElt null check,
-                // so a null OpElt throws here instead of returning false. The cast also assumes
-                // the owner is an InstrumentCore.
-                if (this.Enabled && this.picture != null && ((torneTec.Visualization.Layouter.InstrumentCore)this.OpElt.Owner).IsActive && this.OpElt.VariableManager.Enabled && this.OpElt != null && this.picture.Image != null)
+                // The OpElt null check runs first, so a missing OpElt returns false. The cast
+                // assumes the owner is an InstrumentCore.
+                if (this.OpElt != null && this.Enabled && this.picture != null && ((torneTec.Visualization.Layouter.InstrumentCore)this.OpElt.Owner).IsActive && this.OpElt.VariableManager.Enabled && this.picture.Image != null)
                 {
                     retVal = true;
                 }

@@ -400,13 +400,14 @@ namespace torneTec.Visualization.Instruments
             {
                 return m_WordWrap;
             }
-            // Unlike Alignment and DisplayValue, this setter has no equality check and does not
-            // call SetModified, so every assignment redraws and raises an event.
+            // Unlike Alignment and DisplayValue, this setter has no equality check, so every
+            // assignment redraws, marks the owner modified and raises an event.
             set
             {
                 m_WordWrap = value;
 
                 m_Owner.Owner.Invalidate();
+                m_Owner.Owner.SetModified();
                 FirePropertyChanged("WordWrap");
             }
         }

@@ -164,18 +164,18 @@ namespace torneTec.Visualization.Instruments
             info.AddValue("PlayContinuous", m_PlayContinuous);
             info.AddValue("Owner", m_Owner, typeof(MultiStateIntervalBase));
 
+            // For embedded sounds the bytes are read back from the current file before saving, so
+            // the saved layout holds its current content.
+            if (m_Embedded)
+            {
+                LoadBinarySoundStream();
+            }
+
             // New in version 2
             info.AddValue("BinarySoundStream", m_BinarySoundStream, typeof(byte[]));
 
             info.AddValue("EmbeddedFileName", m_EmbeddedFileName, typeof(string));
             info.AddValue("Embedded", m_Embedded, typeof(bool));
-
-            // For embedded sounds the bytes are read back from the current file after saving, so
-            // later saves see its current content.
-            if (m_Embedded)
-            {
-                LoadBinarySoundStream();
-            }
         }
 
         #endregion
@@ -419,8 +419,10 @@ namespace torneTec.Visualization.Instruments
                 ClearTemporaryFile();
 
                 // Example: a temp file name such as tmpA1.tmp becomes tmpA1.wav in the temp
-                // folder. The .tmp file created by GetTempFileName stays on disk.
-                m_Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.ChangeExtension(System.IO.Path.GetTempFileName(), "wav"));
+                // folder. The .tmp file created by GetTempFileName is deleted.
+                string temporaryFile = System.IO.Path.GetTempFileName();
+                m_Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.ChangeExtension(temporaryFile, "wav"));
+                File.Delete(temporaryFile);
 
                 // Avoid problems if back update to Enabled is called
                 // when setting path in LoadBinarySoundStream

@@ -181,10 +181,12 @@ namespace torneTec.Visualization.Instruments.Tests
 
         private static T Child<T>(Control control, string name) where T : Control => (T)control.Controls.Find(name, true)[0];
 
+        // Full size keeps the text share typed for a layout whose slider runs the other way.
         [Theory]
-        [InlineData("button_OK", MultiStateLayoutConstants.msstMultiStateLayoutTextBottom, 40)]
-        [InlineData("button_Cancel", MultiStateLayoutConstants.msstMultiStateLayoutTextRight, 70)]
-        public void LayoutEditorChecksRatioAndAppliesLedTopOnlyOnOk(string button, MultiStateLayoutConstants mode, int textRatio)
+        [InlineData("button_LedTop", "button_OK", MultiStateLayoutConstants.msstMultiStateLayoutTextBottom, 40)]
+        [InlineData("button_LedTop", "button_Cancel", MultiStateLayoutConstants.msstMultiStateLayoutTextRight, 70)]
+        [InlineData("button_LEDLeft", "button_FullSize,button_OK", MultiStateLayoutConstants.msstMultiStateLayoutFull, 40)]
+        public void LayoutEditorChecksRatioAndAppliesItOnlyOnOk(string layoutButton, string buttons, MultiStateLayoutConstants mode, int textRatio)
         {
             var instrument = TestPanel.NewInstrument();
             var layout = instrument.OpElt.GlobalSettings.Layout;
@@ -193,18 +195,18 @@ namespace torneTec.Visualization.Instruments.Tests
             var errors = (ErrorProvider)typeof(MultiStateDisplayLayoutControl).GetField("m_ErrorProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
             var ratio = Child<TextBox>(editor, "textBox_Ratio");
 
-            Child<Button>(editor, "button_LedTop").PerformClick();
+            Child<Button>(editor, layoutButton).PerformClick();
             ratio.Text = "150";
             Assert.False(string.IsNullOrEmpty(errors.GetError(ratio)));
             ratio.Text = "40";
             Assert.Equal("", errors.GetError(ratio));
             Assert.Equal(0, host.Closed);
-            Child<Button>(editor, button).PerformClick();
+            Array.ForEach(buttons.Split(','), button => Child<Button>(editor, button).PerformClick());
 
             Assert.Equal(1, host.Closed);
             Assert.Equal(mode, layout.Mode);
             Assert.Equal(textRatio, layout.PercentualTextToLedRatio);
-            // The LED's body in its upper 60 % (below the caption) is drawn only after OK.
+            // The LED's body, in its upper 60 % (below the caption) or in all of it at full size, is drawn only after OK.
             Assert.Equal(textRatio == 40, Pixel(instrument, new Point(75, 30)).ToArgb() != Color.White.ToArgb());
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using torneTec.Common.Automation.Enums;
@@ -102,6 +103,30 @@ namespace torneTec.Visualization.Instruments.Tests
             Assert.True(mid.Picture.Enabled && mid.Sound.Enabled && mid.Sound.ContinuousPlay);
             Assert.Equal(new object[] { PictureStyleConstants.vicStyleTile, "mid.png", "mid.wav" }, new object[] { mid.Picture.Style, mid.Picture.Path, mid.Sound.Path });
             Assert.Empty(m_Errors);
+        }
+
+        // The file reads and writes a decimal point whatever the user's culture.
+        [Fact]
+        public void FractionalBoundsRoundTripUnderACommaCulture()
+        {
+            const string Half = "[,0.5,0.5,2.5,2.5,],1,-256,1,Half,-16777216,0,,0,4,0,,0";
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var instrument = Instrument(out var automation);
+                automation.States.Import(WriteFile("half.csv", Half + "\n"));
+                string exported = Path.Combine(m_Folder, "export.csv");
+                automation.States.Export(exported);
+
+                Assert.Equal(new[] { Half }, File.ReadAllLines(exported));
+                Assert.Equal(new[] { null, "Half" }, new[] { 0.4, 0.5 }.Select(v => ActiveText(instrument, v)).ToArray());
+                Assert.Empty(m_Errors);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]

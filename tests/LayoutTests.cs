@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Media;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
@@ -16,6 +18,8 @@ namespace torneTec.Visualization.Instruments.Tests
     public class LayoutTests : IDisposable
     {
         private const int V2 = 0x20000;
+        private static readonly byte[] Wav = Encoding.ASCII.GetBytes("RIFF,\0\0\0WAVEfmt ").Concat(new byte[] { 16, 0, 0, 0, 1, 0, 1, 0, 0x40, 0x1F, 0, 0, 0x40, 0x1F, 0, 0, 1, 0, 8, 0 })
+            .Concat(Encoding.ASCII.GetBytes("data\b\0\0\0")).Concat(Enumerable.Repeat((byte)128, 8)).ToArray();
         private static readonly Guid LedKind = new Guid("457A7C63-DA8D-11D1-9263-00609711E6EF");
         private readonly string m_Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "msd-" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly string m_OldRoot = InstrumentRelatedFileManagerAccess.RootDirectory;
@@ -124,8 +128,7 @@ namespace torneTec.Visualization.Instruments.Tests
                 graphics.Clear(Color.Red);
                 bitmap.Save(png, ImageFormat.Png);
             }
-            File.WriteAllBytes(wav, Encoding.ASCII.GetBytes("RIFF,\0\0\0WAVEfmt ").Concat(new byte[] { 16, 0, 0, 0, 1, 0, 1, 0, 0x40, 0x1F, 0, 0, 0x40, 0x1F, 0, 0, 1, 0, 8, 0 })
-                .Concat(Encoding.ASCII.GetBytes("data\b\0\0\0")).Concat(Enumerable.Repeat((byte)128, 8)).ToArray());
+            File.WriteAllBytes(wav, Wav);
             m_Host.StartMeasurement();
             var custom = (IViMultiStateDisplayInstrument)m_Host.AddInstrument();
             m_Host.SetSignal("Status");
@@ -163,6 +166,11 @@ namespace torneTec.Visualization.Instruments.Tests
             m_Host.SetSignal("Status");
             Assert.Equal(before[0], Look()[0]);
             Assert.Empty(m_Host.Errors);
+
+            // An edit after saving marks the instrument as not saved.
+            m_Host.SaveLayout(layout);
+            ((IViMultiStateDisplayInstrument)m_Host.Instruments[1]).GlobalSettings.Text.WordWrap = true;
+            Assert.True(m_Host.Instruments[1].Modified);
         }
 
         [Fact]
@@ -219,10 +227,12 @@ namespace torneTec.Visualization.Instruments.Tests
             Assert.Equal(new[] { "High", "Low" }, States(msd).Select(s => s.Message.Text));
         }
 
-        // Saves the element as the given version of its format, without the display mode before version 2.
-        private class OlderOpElt : ISerializationSurrogate
+        // Saves an object as an older version of its format: the version under its key, without the entries added later.
+        private class OlderFormat : ISerializationSurrogate
         {
+            public string VersionKey;
             public int Version;
+            public string[] Later;
 
             public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
             {
@@ -230,15 +240,25 @@ namespace torneTec.Visualization.Instruments.Tests
                 ((ISerializable)obj).GetObjectData(current, context);
                 foreach (var entry in current)
                 {
-                    if (entry.Name != "MultiStateDisplayOpEltVersion" && (Version >= 2 || entry.Name != "DisplayMode"))
+                    if (entry.Name != VersionKey && !Later.Contains(entry.Name))
                     {
                         info.AddValue(entry.Name, entry.Value, entry.ObjectType);
                     }
                 }
-                info.AddValue("MultiStateDisplayOpEltVersion", Version);
+                info.AddValue(VersionKey, Version);
             }
 
             public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector) => throw new NotSupportedException();
+        }
+
+        private static void SaveOlder(string layout, object instrument, Type type, OlderFormat format)
+        {
+            var selector = new SurrogateSelector();
+            selector.AddSurrogate(type, new StreamingContext(StreamingContextStates.All), format);
+            using (var stream = File.Create(layout))
+            {
+                new BinaryFormatter { SurrogateSelector = selector }.Serialize(stream, new object[] { instrument });
+            }
         }
 
         [Theory]
@@ -249,17 +269,38 @@ namespace torneTec.Visualization.Instruments.Tests
             var msd = (IViMultiStateDisplayInstrument)m_Host.AddInstrument();
             msd.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
             msd.States.Add().Message.Text = "Kept";
-            var selector = new SurrogateSelector();
-            selector.AddSurrogate(typeof(MultiStateDisplayOpElt), new StreamingContext(StreamingContextStates.All), new OlderOpElt { Version = version });
             string layout = Path.Combine(m_Root, "v.msdlayout");
-            using (var stream = File.Create(layout))
-            {
-                new BinaryFormatter { SurrogateSelector = selector }.Serialize(stream, new object[] { msd });
-            }
+            SaveOlder(layout, msd, typeof(MultiStateDisplayOpElt), new OlderFormat { VersionKey = "MultiStateDisplayOpEltVersion", Version = version, Later = version >= 2 ? new string[0] : new[] { "DisplayMode" } });
             m_Host.OpenLayout(layout);
             msd = m_Host.Instruments.Single();
             Assert.Equal(mode, msd.DisplayMode);
             Assert.Equal("Kept", msd.States.Item(0).Message.Text);
+        }
+
+        // A sound of the first format (its path only) is embedded at the next save and plays once its file is gone.
+        [Fact]
+        public void FirstFormatSoundIsEmbeddedAtTheNextSave()
+        {
+            string wav = Path.Combine(m_Root, "s.wav");
+            File.WriteAllBytes(wav, Wav);
+            m_Host.StartMeasurement();
+            var msd = (IViMultiStateDisplayInstrument)m_Host.AddInstrument();
+            m_Host.SetSignal("Speed");
+            msd.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
+            var sound = msd.States.Add().Sound;
+            sound.Enabled = true;
+            sound.Embedded = false;
+            sound.Path = wav;
+            string layout = Path.Combine(m_Root, "v.msdlayout");
+            SaveOlder(layout, msd, typeof(Sound), new OlderFormat { VersionKey = "SoundVersion", Version = 1, Later = new[] { "BinarySoundStream", "EmbeddedFileName", "Embedded" } });
+            m_Host.OpenLayout(layout);
+            m_Host.SaveLayout(layout);
+            File.Delete(wav);
+            m_Host.OpenLayout(layout);
+
+            m_Host.SetSignalValue("Speed", 0);
+            var player = (SoundPlayer)typeof(MultiStateDisplayOpElt).GetField("m_SoundPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Host.Instruments.Single().OpElt);
+            Assert.Equal(Wav, File.ReadAllBytes(player.SoundLocation));
         }
 
         // A file cut short reports an error and leaves the panel as it was.

@@ -21,6 +21,7 @@ namespace torneTec.Visualization.Instruments.UITypeEditors
                 MultiStateDisplayLayoutControl control = new MultiStateDisplayLayoutControl(context, service, value);
                 service.DropDownControl(control);
                 selectedValue = control.SelectedValue;
+                control.Dispose();
             }
             return selectedValue;
         }
