@@ -72,17 +72,17 @@ namespace torneTec.Visualization.Instruments
             {
                 // Each subscriber is invoked separately so that one failing handler cannot stop
                 // the others from being notified.
-                foreach (Delegate dlgt in ActiveStateChanged.GetInvocationList())
+                foreach (Delegate subscriber in ActiveStateChanged.GetInvocationList())
                 {
                     // The cast cannot fail because only handlers of this delegate type can be
                     // added to the event.
-                    IMultiStateDisplayInstrumentEvents_ActiveStateChanged_EventHandler evtHandler = (IMultiStateDisplayInstrumentEvents_ActiveStateChanged_EventHandler) dlgt;
+                    IMultiStateDisplayInstrumentEvents_ActiveStateChanged_EventHandler evtHandler = (IMultiStateDisplayInstrumentEvents_ActiveStateChanged_EventHandler) subscriber;
 
                     // Handlers may be external automation clients; any exception they throw is
                     // swallowed here so that it never reaches the caller that changed the state.
                     try
                     {
-                        evtHandler((MultiStateDisplayInstrument) this, oldState);
+                        evtHandler(this, oldState);
                     }
                     catch
                     {
