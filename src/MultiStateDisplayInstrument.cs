@@ -156,9 +156,9 @@ namespace torneTec.Visualization.Instruments
             CaptionCollection.Item(0).Text = "{%BLOCK%}/{%VARIABLE%}";
         }
 
-        // Builds the operating element for a newly created instrument. Lines 139 to 141 do the
-        // same as AddOpEltFromReader, which also takes care of the case where the element already
-        // exists.
+        // Builds the operating element for a newly created instrument. Creating it, setting its
+        // variable manager and adding it to the collection is also done by AddOpEltFromReader,
+        // which in addition handles the case where the element already exists.
         protected override void CreateOpEltsInitially()
         {
             base.CreateOpEltsInitially();
