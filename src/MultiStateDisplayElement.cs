@@ -240,11 +240,11 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         protected void SetModified()
         {
-            InstrumentRoot owner = this.Instrument;
+            InstrumentRoot instrument = this.Instrument;
 
-            if (owner != null)
+            if (instrument != null)
             {
-                owner.SetModified();
+                instrument.SetModified();
             }
         }
 
