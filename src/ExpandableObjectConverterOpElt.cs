@@ -29,14 +29,14 @@ namespace torneTec.Visualization.Instruments
 
             // The base collection is fetched first because it is the source list the filter copies
             // from; the filter never adds descriptors of its own.
-            MultiStateDisplayOpElt msInst = value as MultiStateDisplayOpElt;
+            MultiStateDisplayOpElt opElt = value as MultiStateDisplayOpElt;
             List<PropertyDescriptor> filteredPropertyDescriptors = new List<PropertyDescriptor>();
             // A display mode outside the four cases below adds nothing, so the grid gets an empty
             // collection for such a mode.
-            if (msInst != null)
+            if (opElt != null)
             {
                 // get the display mode
-                torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants displaymode = msInst.DisplayMode;
+                torneTec.Common.Automation.Enums.MultiStateDisplayModeConstants displaymode = opElt.DisplayMode;
 
                 // loop through all the parameters to visble the right ones
                 foreach (PropertyDescriptor propertyDescriptor in basePropertyDescriptorCollection)
