@@ -235,11 +235,11 @@ namespace torneTec.Visualization.Instruments
             // Only the descriptors added to pd are returned, never pc itself. If value is not a
             // QuickAccessMultiStateDisplay, the grid therefore gets an empty collection.
             PropertyDescriptorCollection pc = base.GetProperties(context, value, attributes);
-            QuickAccessMultiStateDisplay qamsd = value as QuickAccessMultiStateDisplay;
+            QuickAccessMultiStateDisplay quickAccess = value as QuickAccessMultiStateDisplay;
             List<PropertyDescriptor> pd = new List<PropertyDescriptor>();
-            if (qamsd != null)
+            if (quickAccess != null)
             {
-                MultiStateDisplayModeConstants mode = qamsd.DisplayMode;
+                MultiStateDisplayModeConstants mode = quickAccess.DisplayMode;
                 foreach (PropertyDescriptor p in pc)
                 {
                     // The mode is read once before the loop. A mode value without a case here adds
