@@ -16,10 +16,10 @@ namespace torneTec.Visualization.Instruments
         /// <summary>
         /// The Get properties markup
         /// </summary>
-        /// <param name="context">The value</param>
+        /// <param name="context">The context</param>
         /// <param name="value">The value</param>
-        /// <param name="attributes">The value</param>
-        /// <returns>The value</returns>
+        /// <param name="attributes">The attributes</param>
+        /// <returns>The filtered properties, or null</returns>
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
         {
             // This stays null unless the value is a MultiStateDisplayOpElt, so any other value
