@@ -102,7 +102,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 // The flag is held only while the call is serviced. The using block clears it even
                 // when the invalid-owner exception is thrown.
-                using (AutomationFlag AutomationFlagCountGuard = new AutomationFlag(true))
+                using (new AutomationFlag(true))
                 {
                     if (this.Owner.IsValid)
                     {
@@ -128,7 +128,7 @@ namespace torneTec.Visualization.Instruments
                 m_STAInvoker.Call<string>(del, FullPath);
                 return;
             }
-            using (AutomationFlag AutomationFlagImportGuard = new AutomationFlag(true))
+            using (new AutomationFlag(true))
             {
                 if (this.Owner.IsValid)
                 {
@@ -149,7 +149,7 @@ namespace torneTec.Visualization.Instruments
                 m_STAInvoker.Call<string>(del, FullPath);
                 return;
             }
-            using (AutomationFlag AutomationFlagExportGuard = new AutomationFlag(true))
+            using (new AutomationFlag(true))
             {
                 if (this.Owner.IsValid)
                 {
@@ -169,7 +169,7 @@ namespace torneTec.Visualization.Instruments
                 STAInvoker.STACallWrapper<IViMultiStateInterval> del = delegate() { return ((IViMultiStateIntervals)this).Add(); };
                 return m_STAInvoker.Call<IViMultiStateInterval>(del);
             }
-            using (AutomationFlag AutomationFlagAddGuard = new AutomationFlag(true))
+            using (new AutomationFlag(true))
             {
                 if (this.Owner.IsValid)
                 {
@@ -190,7 +190,7 @@ namespace torneTec.Visualization.Instruments
                 STAInvoker.STACallWrapper<IEnumerator> del = delegate() { return ((IViMultiStateIntervals)this).GetEnumerator(); };
                 return m_STAInvoker.Call<IEnumerator>(del);
             }
-            using (AutomationFlag AutomationFlagGetEnumeratorGuard = new AutomationFlag(true))
+            using (new AutomationFlag(true))
             {
                 if (this.Owner.IsValid)
                 {
@@ -212,7 +212,7 @@ namespace torneTec.Visualization.Instruments
                 STAInvoker.STACallWrapper<IViMultiStateInterval, int> del = delegate(int index) { return ((IViMultiStateIntervals)this).Item(index); };
                 return m_STAInvoker.Call<IViMultiStateInterval, int>(del, Index);
             }
-            using (AutomationFlag AutomationFlagItemGuard = new AutomationFlag(true))
+            using (new AutomationFlag(true))
             {
                 if (this.Owner.IsValid)
                 {
