@@ -241,8 +241,8 @@ namespace torneTec.Visualization.Instruments
             // direction would change which state wins when ranges overlap in GetStateForValue.
             for (int i = intervalReaderList.Count - 1; i >= 0; i--)
             {
-                MultiStateInterval perpInterval = AddInterval();
-                perpInterval.InitializeFromReader(intervalReaderList[i]);
+                MultiStateInterval newInterval = AddInterval();
+                newInterval.InitializeFromReader(intervalReaderList[i]);
             }
         }
 
@@ -270,39 +270,39 @@ namespace torneTec.Visualization.Instruments
             ValuePairListItem[] PairList = manager.ValuePairList;
             foreach (ValuePairListItem Pair in PairList)
             {
-                MultiStateInterval perpInterval = AddInterval();
+                MultiStateInterval newInterval = AddInterval();
 
                 // For every conversion type except verbal tables with ranges, each pair is a single
                 // value, so the minimum and the maximum are set to the same number. For example, a
                 // source value of 3 gives the range 3 to 3.
                 if (manager.ConversionType != VaVariableConversionTypeConstants.conversionTypeTabVerbRanges)
                 {
-                    perpInterval.Range.RangeMinSource = Convert.ToDouble(Pair.SourceItem.Value);
-                    perpInterval.Range.RangeMaxSource = Convert.ToDouble(Pair.SourceItem.Value);
+                    newInterval.Range.RangeMinSource = Convert.ToDouble(Pair.SourceItem.Value);
+                    newInterval.Range.RangeMaxSource = Convert.ToDouble(Pair.SourceItem.Value);
                     // Without a verbal table, the converted side comes from the converted value.
                     // With one, the converted range mirrors the source range and the converted
                     // item only supplies the message text.
                     if (manager.ConversionType != VaVariableConversionTypeConstants.conversionTypeTabVerb)
                     {
-                        perpInterval.Range.RangeMinConverted = Convert.ToDouble(Pair.ConvertedItem.Value);
-                        perpInterval.Range.RangeMaxConverted = Convert.ToDouble(Pair.ConvertedItem.Value);
+                        newInterval.Range.RangeMinConverted = Convert.ToDouble(Pair.ConvertedItem.Value);
+                        newInterval.Range.RangeMaxConverted = Convert.ToDouble(Pair.ConvertedItem.Value);
                     }
                     else if (manager.ConversionType == VaVariableConversionTypeConstants.conversionTypeTabVerb)
                     {
-                        perpInterval.Range.RangeMinConverted = perpInterval.Range.RangeMinSource;
-                        perpInterval.Range.RangeMaxConverted = perpInterval.Range.RangeMaxSource;
-                        perpInterval.Message.Text = Pair.ConvertedItem.ToString();
+                        newInterval.Range.RangeMinConverted = newInterval.Range.RangeMinSource;
+                        newInterval.Range.RangeMaxConverted = newInterval.Range.RangeMaxSource;
+                        newInterval.Message.Text = Pair.ConvertedItem.ToString();
                     }
                 }
                 else
                 {
                     // In verbal-range mode the source item is cast to a range item. The cast throws
                     // if an item of another type is delivered.
-                    perpInterval.Range.RangeMinSource = Convert.ToDouble(((ValueListItemSourceRange)Pair.SourceItem).MinValue);
-                    perpInterval.Range.RangeMaxSource = Convert.ToDouble(((ValueListItemSourceRange)Pair.SourceItem).MaxValue);
-                    perpInterval.Range.RangeMinConverted = perpInterval.Range.RangeMinSource;
-                    perpInterval.Range.RangeMaxConverted = perpInterval.Range.RangeMaxSource;
-                    perpInterval.Message.Text = Pair.ConvertedItem.DisplayString;
+                    newInterval.Range.RangeMinSource = Convert.ToDouble(((ValueListItemSourceRange)Pair.SourceItem).MinValue);
+                    newInterval.Range.RangeMaxSource = Convert.ToDouble(((ValueListItemSourceRange)Pair.SourceItem).MaxValue);
+                    newInterval.Range.RangeMinConverted = newInterval.Range.RangeMinSource;
+                    newInterval.Range.RangeMaxConverted = newInterval.Range.RangeMaxSource;
+                    newInterval.Message.Text = Pair.ConvertedItem.DisplayString;
                 }
             }
 
