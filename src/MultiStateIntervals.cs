@@ -173,8 +173,7 @@ namespace torneTec.Visualization.Instruments
             {
                 if (this.Owner.IsValid)
                 {
-                    // The cast relies on MultiStateInterval implementing IViMultiStateInterval.
-                    return (IViMultiStateInterval)((IMultiStateIntervalsInternal)this).Add();
+                    return ((IMultiStateIntervalsInternal)this).Add();
                 }
                 else
                 {
@@ -345,7 +344,7 @@ namespace torneTec.Visualization.Instruments
             {
                 // Out-of-range or negative indices are caught and reported through the error
                 // manager. The caller then gets null instead of an exception.
-                retInterval = (MultiStateInterval)m_MultiStateIntervalList[itemIndex];
+                retInterval = m_MultiStateIntervalList[itemIndex];
             }
             catch (Exception e)
             {
@@ -624,7 +623,7 @@ namespace torneTec.Visualization.Instruments
                 ((toIndex >= 0) && (toIndex < m_MultiStateIntervalList.Count)) &&
                 ((fromIndex >= 0) && (fromIndex < m_MultiStateIntervalList.Count)))
             {
-                MultiStateInterval theIntervalToMove = (MultiStateInterval)this.m_MultiStateIntervalList[fromIndex];
+                MultiStateInterval theIntervalToMove = this.m_MultiStateIntervalList[fromIndex];
                 // Remove-then-Insert uses the index as it stands after the removal. Moving 0 to 2
                 // in a list of three leaves the item last.
                 m_MultiStateIntervalList.Remove(theIntervalToMove);
@@ -711,8 +710,7 @@ namespace torneTec.Visualization.Instruments
 
         IViMultiStateInterval IMultiStateIntervalsInternal.Add()
         {
-            IViMultiStateInterval theNewInterval = (IViMultiStateInterval)AddInterval();
-            return theNewInterval;
+            return AddInterval();
         }
 
         int IMultiStateIntervalsInternal.Count
