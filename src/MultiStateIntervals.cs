@@ -361,7 +361,7 @@ namespace torneTec.Visualization.Instruments
             // To avoid nasty exceptions by grid usage and errors, the Property Grid widget definition is hardcoded
             m_Owner.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
 
-            List<MultiStateInterval> PersistentIntervalList = new List<MultiStateInterval>();
+            List<MultiStateInterval> importedIntervals = new List<MultiStateInterval>();
 
             try
             {
@@ -381,7 +381,7 @@ namespace torneTec.Visualization.Instruments
                         // are handed back in the rollback branch.
                         MultiStateInterval actualInterval = new MultiStateInterval(this);
                         hasOnlyIntervalLines = actualInterval.SetIntervalAsString(actualImportLine);
-                        PersistentIntervalList.Add(actualInterval);
+                        importedIntervals.Add(actualInterval);
                     }
 
                     // if all lines were consistent, add  copy all imported states into the actual list
@@ -390,16 +390,16 @@ namespace torneTec.Visualization.Instruments
                         // The live list is replaced only when at least one line was read and every
                         // line parsed. A zero-line file keeps the old list and reports the
                         // empty-file error.
-                        if (PersistentIntervalList.Count != 0)
+                        if (importedIntervals.Count != 0)
                         {
                             // remove all interval info
                             this.RemoveAll();
 
                             // Move the copies into the actual list. The other temporary intervals will be removed by Garbage Collector
-                            m_MultiStateIntervalList.AddRange(PersistentIntervalList);
+                            m_MultiStateIntervalList.AddRange(importedIntervals);
 
                             // we have them in and we do not need more
-                            PersistentIntervalList.RemoveRange(0, PersistentIntervalList.Count);
+                            importedIntervals.RemoveRange(0, importedIntervals.Count);
 
                             // show the intervals
                             m_Owner.DisplayMode = MultiStateDisplayModeConstants.MultiStateDisplayModeCustom;
@@ -417,7 +417,7 @@ namespace torneTec.Visualization.Instruments
                     else
                     {
                         // roll back and restore new Default color tracking
-                        foreach (MultiStateInterval interval in PersistentIntervalList)
+                        foreach (MultiStateInterval interval in importedIntervals)
                         {
                             // On a parse failure every temporary interval, including the failing
                             // one, gives its colour back, so the colour tracking matches the
@@ -426,10 +426,10 @@ namespace torneTec.Visualization.Instruments
                         }
 
                         // the failing line is the last one read
-                        int failedLineNumber = PersistentIntervalList.Count;
+                        int failedLineNumber = importedIntervals.Count;
 
                         // just remove all intervals and get the GC to work for us
-                        PersistentIntervalList.RemoveRange(0, PersistentIntervalList.Count);
+                        importedIntervals.RemoveRange(0, importedIntervals.Count);
 
                         m_Owner.DisplayMode = oldMode;
 
