@@ -796,21 +796,21 @@ namespace torneTec.Visualization.Instruments
             {
                 // The grid item type follows the owner's display mode. Any mode other than the
                 // three listed falls back to the custom interface.
-                Type klass = typeof(IPropertyGridIntervalCustom);
+                Type itemType = typeof(IPropertyGridIntervalCustom);
                 if (Owner.DisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeLed)
                 {
-                    klass = typeof(IPropertyGridIntervalLed);
+                    itemType = typeof(IPropertyGridIntervalLed);
                 }
                 else if (Owner.DisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeText)
                 {
-                    klass = typeof(IPropertyGridIntervalText);
+                    itemType = typeof(IPropertyGridIntervalText);
                 }
                 else if (Owner.DisplayMode == MultiStateDisplayModeConstants.MultiStateDisplayModeLedAndText)
                 {
-                    klass = typeof(IPropertyGridIntervalLedAndText);
+                    itemType = typeof(IPropertyGridIntervalLedAndText);
                 }
 
-                return klass;
+                return itemType;
             }
         }
 
