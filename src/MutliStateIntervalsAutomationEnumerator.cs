@@ -8,7 +8,7 @@ namespace torneTec.Visualization.Instruments
 	/// </summary>
 	public class MutliStateIntervalsAutomationEnumerator : IEnumerator
 	{
-		IViMultiStateIntervals captionCollection;
+		IViMultiStateIntervals intervalCollection;
 		int index = -1;
 		/// <summary>
 		/// Enumerates by index through the automation Item and Count members, starting before the
@@ -16,7 +16,7 @@ namespace torneTec.Visualization.Instruments
 		/// </summary>
 		public MutliStateIntervalsAutomationEnumerator(IViMultiStateIntervals multiStateIntervals)
 		{ 
-			captionCollection = multiStateIntervals;
+			intervalCollection = multiStateIntervals;
 		}
 
 		#region IEnumerator Members
@@ -26,7 +26,7 @@ namespace torneTec.Visualization.Instruments
 			get
 			{
 				// Valid only after MoveNext has returned true; before that the index is -1.
-				return captionCollection.Item(index);
+				return intervalCollection.Item(index);
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace torneTec.Visualization.Instruments
 		{
 			// Count is read on every call, so a collection that shrinks ends the enumeration
 			// early.
-			if (captionCollection.Count > index + 1)
+			if (intervalCollection.Count > index + 1)
 			{
 				index++;
 				return true;
