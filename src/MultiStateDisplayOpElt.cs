@@ -194,7 +194,7 @@ namespace torneTec.Visualization.Instruments
 
             if (m_MultiStateIntervals.Count > 0)
             {
-                int indexLongestState = -1;
+                int copiedStateIndex = -1;
                 // With several states the default copies the state that covers value 0; if none
                 // does, the one with the widest source range. Example: ranges 0..5 and 10..30 give
                 // state 0, since it contains 0; ranges 1..5 and 10..30 give state 1, width 20
@@ -202,8 +202,8 @@ namespace torneTec.Visualization.Instruments
                 if (m_MultiStateIntervals.Count > 1)
                 {
                     //try to take value 0
-                    indexLongestState = m_MultiStateIntervals.GetStateForValue(0, ValueConversionMode.valueConversionModeNone);
-                    if (indexLongestState == -1)
+                    copiedStateIndex = m_MultiStateIntervals.GetStateForValue(0, ValueConversionMode.valueConversionModeNone);
+                    if (copiedStateIndex == -1)
                     {
                         // Starting at 0 means a state is picked only if its range is strictly
                         // positive; if all widths are 0 or negative the index stays -1 and the
@@ -215,26 +215,26 @@ namespace torneTec.Visualization.Instruments
                             if (intervalLength > longestInterval)
                             {
                                 longestInterval = intervalLength;
-                                indexLongestState = i;
+                                copiedStateIndex = i;
                             }
                         }
                     }
                 }
                 else
                 {
-                    indexLongestState = 0;
+                    copiedStateIndex = 0;
                 }
 
-                if (indexLongestState > -1)
+                if (copiedStateIndex > -1)
                 {
-                    m_DefaultState.Led.Enabled = m_MultiStateIntervals.Item(indexLongestState).Led.Enabled;
+                    m_DefaultState.Led.Enabled = m_MultiStateIntervals.Item(copiedStateIndex).Led.Enabled;
                     // The LED color is always gray, whichever state is copied; only the enabled
                     // flag and picture settings come from that state.
                     m_DefaultState.Led.Color = System.Drawing.Color.Gray;
 
-                    m_DefaultState.Picture.Enabled = m_MultiStateIntervals.Item(indexLongestState).Picture.Enabled;
-                    m_DefaultState.Picture.Style = m_MultiStateIntervals.Item(indexLongestState).Picture.Style;
-                    m_DefaultState.Picture.Path = m_MultiStateIntervals.Item(indexLongestState).Picture.Path;
+                    m_DefaultState.Picture.Enabled = m_MultiStateIntervals.Item(copiedStateIndex).Picture.Enabled;
+                    m_DefaultState.Picture.Style = m_MultiStateIntervals.Item(copiedStateIndex).Picture.Style;
+                    m_DefaultState.Picture.Path = m_MultiStateIntervals.Item(copiedStateIndex).Picture.Path;
                 }
             }
             else
