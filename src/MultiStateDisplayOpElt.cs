@@ -791,7 +791,7 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         internal void UpdateSoundToPlay()
         {
-            // acts only if this instrument is visible
+            // plays only in custom mode and while the instrument is valid
             if (m_DisplayMode != MultiStateDisplayModeConstants.MultiStateDisplayModeCustom || !((InstrumentCore)this.Owner).IsValid)
             {
                 if (this.Instrument == s_InstrumentPlayingSound)
