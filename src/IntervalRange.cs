@@ -390,26 +390,26 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         internal bool IsValueInRange(double value, ValueConversionMode mode)
         {
-            bool flag = false;
-            double num = (mode == ValueConversionMode.SourceValue) ? this.m_RangeMaxConverted : this.m_RangeMaxSource;
-            double num2 = (mode == ValueConversionMode.SourceValue) ? this.m_RangeMinConverted : this.m_RangeMinSource;
-            if (((num2 <= num) && (value < num)) && (value > num2))
+            bool inRange = false;
+            double max = (mode == ValueConversionMode.SourceValue) ? this.m_RangeMaxConverted : this.m_RangeMaxSource;
+            double min = (mode == ValueConversionMode.SourceValue) ? this.m_RangeMinConverted : this.m_RangeMinSource;
+            if (((min <= max) && (value < max)) && (value > min))
             {
-                flag = true;
+                inRange = true;
             }
-            else if (((num2 > num) && (value < num2)) && (value > num))
+            else if (((min > max) && (value < min)) && (value > max))
             {
-                flag = true;
+                inRange = true;
             }
-            else if (this.m_IncludeMax && (num == value))
+            else if (this.m_IncludeMax && (max == value))
             {
-                flag = true;
+                inRange = true;
             }
-            else if (this.m_IncludeMin && (num2 == value))
+            else if (this.m_IncludeMin && (min == value))
             {
-                flag = true;
+                inRange = true;
             }
-            return flag;
+            return inRange;
         }
 
         /// <summary>
@@ -437,14 +437,14 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         private double GetSourceValue(double convertedValue, double fallback)
         {
-            double num = fallback;
+            double result = fallback;
             if (this.VariableManager.IsCalculateSourceValuesPossible)
             {
                 double[] values = new double[] { convertedValue };
                 this.VariableManager.CalculateSourceValues(values);
-                num = values[0];
+                result = values[0];
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -452,14 +452,14 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         private double GetConvertedValue(double sourceValue, double fallback)
         {
-            double num = fallback;
+            double result = fallback;
             if (this.VariableManager.IsCalculateConvertedValuesPossible)
             {
                 double[] values = new double[] { sourceValue };
                 this.VariableManager.CalculateConvertedValues(values);
-                num = values[0];
+                result = values[0];
             }
-            return num;
+            return result;
         }
 
         private VariableManager VariableManager
@@ -477,7 +477,7 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         internal bool SetPropertiesAsString(string[] tokens)
         {
-            bool flag = false;
+            bool success = false;
             try
             {
                 if (tokens.Length == 4)
@@ -497,13 +497,13 @@ namespace torneTec.Visualization.Instruments
                     this.RangeMaxSource = Convert.ToDouble(tokens[3], CultureInfo.InvariantCulture);
                     this.RangeMaxConverted = Convert.ToDouble(tokens[4], CultureInfo.InvariantCulture);
                     this.IncludeMax = tokens[5] == "]";
-                    flag = true;
+                    success = true;
                 }
             }
             catch (Exception)
             {
             }
-            return flag;
+            return success;
         }
 
         /// <summary>
