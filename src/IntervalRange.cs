@@ -123,8 +123,8 @@ namespace torneTec.Visualization.Instruments
         }
 
         /// <summary>
-        /// A change seen while the manager is connected but disabled sets a flag, and the next
-        /// change is then skipped as well. Source values are recomputed from the converted ones
+        /// A change seen while the manager is connected but disabled sets a flag that skips only
+        /// this same change. Source values are recomputed from the converted ones
         /// only when the manager is enabled and no skip is pending. The flag is always cleared at
         /// the end.
         /// </summary>
@@ -569,7 +569,7 @@ namespace torneTec.Visualization.Instruments
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            // Writes a format version number. The deserialization constructor shown does not read
+            // Writes a format version number. The deserialization constructor does not read
             // it.
             info.AddValue("IntervalRangeVersion", 1, typeof(int));
             info.AddValue("IncludeMax", this.m_IncludeMax);
