@@ -628,7 +628,7 @@ namespace torneTec.Visualization.Instruments
                 {
                     // The flag is disposed by the using block, so it is cleared even when the
                     // validity check throws.
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         // Checking validity on the invoker's thread keeps the check and the access
                         // in the same call.
@@ -656,7 +656,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -682,7 +682,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -708,7 +708,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -734,7 +734,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -758,7 +758,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -784,7 +784,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -806,7 +806,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -836,7 +836,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -858,7 +858,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using(torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using(new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -884,7 +884,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -906,7 +906,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -936,7 +936,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -958,7 +958,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -984,7 +984,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -1006,7 +1006,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                    using (new torneTec.Common.Automation.AutomationFlag(true))
                     {
                         if (Owner.IsValid)
                         {
@@ -1034,7 +1034,7 @@ namespace torneTec.Visualization.Instruments
             }
             else
             {
-                using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                using (new torneTec.Common.Automation.AutomationFlag(true))
                 {
                     if (Owner.IsValid)
                     {
@@ -1061,7 +1061,7 @@ namespace torneTec.Visualization.Instruments
             }
             else
             {
-                using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                using (new torneTec.Common.Automation.AutomationFlag(true))
                 {
                     if (Owner.IsValid)
                     {
@@ -1084,7 +1084,7 @@ namespace torneTec.Visualization.Instruments
             }
             else
             {
-                using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                using (new torneTec.Common.Automation.AutomationFlag(true))
                 {
                     if (Owner.IsValid)
                     {
@@ -1107,7 +1107,7 @@ namespace torneTec.Visualization.Instruments
             }
             else
             {
-                using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                using (new torneTec.Common.Automation.AutomationFlag(true))
                 {
                     if (Owner.IsValid)
                     {
@@ -1130,7 +1130,7 @@ namespace torneTec.Visualization.Instruments
             }
             else
             {
-                using (torneTec.Common.Automation.AutomationFlag flag = new torneTec.Common.Automation.AutomationFlag(true))
+                using (new torneTec.Common.Automation.AutomationFlag(true))
                 {
                     if (Owner.IsValid)
                     {
