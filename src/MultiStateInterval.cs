@@ -140,8 +140,8 @@ namespace torneTec.Visualization.Instruments
                 Array.ConstrainedCopy(actualLineSplit, 6, ledSplit, 0, 2);
                 string[] messageSplit = new string[3];
                 Array.ConstrainedCopy(actualLineSplit, 8, messageSplit, 0, 3);
-                string[] pictureArray = new string[4];
-                Array.ConstrainedCopy(actualLineSplit, 11, pictureArray, 0, 4);
+                string[] pictureSplit = new string[4];
+                Array.ConstrainedCopy(actualLineSplit, 11, pictureSplit, 0, 4);
                 string[] soundSplit = new string[3];
                 Array.ConstrainedCopy(actualLineSplit, 15, soundSplit, 0, 3);
 
@@ -156,7 +156,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 if (valid)
                 {
-                    valid = this.Picture.SetPropertiesAsString(pictureArray);
+                    valid = this.Picture.SetPropertiesAsString(pictureSplit);
                 }
                 if (valid)
                 {
