@@ -263,7 +263,7 @@ namespace torneTec.Visualization.Instruments
 		{
 			base.GetObjectData(info, context);
 			info.AddValue("MultiStateIntervalVersion", 1, typeof(int));
-			info.AddValue("IntervalRange", (IntervalRange)m_IntervalRange, typeof(IntervalRange));
+			info.AddValue("IntervalRange", m_IntervalRange, typeof(IntervalRange));
 		}
 
         /// <summary>
