@@ -317,8 +317,8 @@ namespace torneTec.Visualization.Instruments
                 Led.Enabled = !Picture.Enabled;
                 Sound.InitializeFromReader(ledIntervalReader.Sound);
             }
-            // This check is not an else branch: one reader may be both an LED reader and a message
-            // reader, and then both blocks apply.
+            // This check is not an else branch, but LEDIntervalReader and MessageDataReader are
+            // unrelated types, so at most one of the two blocks applies.
             MessageDataReader messageReader = intervalReader as MessageDataReader;
             if (messageReader != null)
             {
