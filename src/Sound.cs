@@ -546,7 +546,7 @@ namespace torneTec.Visualization.Instruments
                 {
                     // The flag marks the call as automated, which stops the Path setter from
                     // showing message boxes.
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
@@ -568,7 +568,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
@@ -674,7 +674,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
@@ -696,7 +696,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
@@ -762,7 +762,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
 						if (this.Owner.IsValid)
 						{
@@ -784,7 +784,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
@@ -857,7 +857,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
@@ -879,7 +879,7 @@ namespace torneTec.Visualization.Instruments
                 }
                 else
                 {
-                    using (AutomationFlag af = new AutomationFlag(true))
+                    using (new AutomationFlag(true))
                     {
                         if (this.Owner.IsValid)
                         {
