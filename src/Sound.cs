@@ -430,9 +430,9 @@ namespace torneTec.Visualization.Instruments
 
                 using (FileStream file = File.OpenWrite(m_Path))
                 {
-                    using (BinaryWriter sw = new BinaryWriter(file))
+                    using (BinaryWriter writer = new BinaryWriter(file))
                     {
-                        sw.Write(m_BinarySoundStream);
+                        writer.Write(m_BinarySoundStream);
                     }
                 }
             }
