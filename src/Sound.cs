@@ -203,7 +203,7 @@ namespace torneTec.Visualization.Instruments
         #region Internal properties
 
         /// <summary>
-        /// Gets the owner of this OpElt.
+        /// Gets the owner of this sound.
         /// </summary>
         /// <value>The owner.</value>
         private MultiStateIntervalBase Owner
@@ -364,7 +364,7 @@ namespace torneTec.Visualization.Instruments
             // Temp path is the preferred (EMBEDDED) source for the sound.
             string soundToPlay = m_Path;
 
-            // m_TemporaryPath is never empty when m_Embeded == true.
+            // m_TemporaryPath may be empty even when m_Embeded == true.
             // But if m_TemporaryPath is not empty it is necessarily referring to the
             // sound data that was embedded. Thus it needs to be preferred.
             if (!string.IsNullOrEmpty(m_TemporaryPath))
@@ -476,7 +476,7 @@ namespace torneTec.Visualization.Instruments
         {
             bool canPlay = true;
 
-            // Sound plays only when it is enabled in sound display mode, the instrument is active,
+            // Sound plays only when it is enabled in custom display mode, the instrument is active,
             // the variable manager is enabled and has a value. This throws if the operating
             // element cannot be reached.
             if (!this.Enabled || !((InstrumentCore)this.OpElt.Owner).IsActive || 
