@@ -38,7 +38,7 @@ namespace torneTec.Visualization.Instruments
         #region Members
 
         /// <summary>
-        /// The picture is created in the constructor and only set to null by Dispose, so every
+        /// The picture is created in the constructor and set to null by Dispose, so every
         /// member that dereferences it assumes the element has not been disposed.
         /// </summary>
         private Picture picture = null;
@@ -154,7 +154,7 @@ namespace torneTec.Visualization.Instruments
         protected override void Dispose(bool disposing)
         {
             // Because the picture is set to null after disposal, a second call to Dispose does
-            // nothing; any later call to Path, Style or Draw would then fail with a null
+            // nothing; any later call to Path or Style would then fail with a null
             // dereference.
             base.Dispose(disposing);
             if (this.picture != null)

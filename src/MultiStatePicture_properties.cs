@@ -455,7 +455,7 @@ namespace torneTec.Visualization.Instruments
             }
             set
             {
-                // The extent is set before the style changes; unlike the other setters, this one
+                // The extent is set before the style changes; like the Embedded setter, this one
                 // sends a notification even when the value is the same.
                 this.picture.SetExtent(this.OperatingElementBounds);
                 this.picture.Style = value;
