@@ -284,8 +284,8 @@ namespace torneTec.Visualization.Instruments
 				// accessor breaks this lookup.
 				if (this.m_STAInvoker.InvokeRequired)
 				{
-					STAInvoker.STACallWrapper<string> result = (STAInvoker.STACallWrapper<string>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<string>), this, "torneTec.Visualization.Automation.IViMessage.get_Text");
-					return this.m_STAInvoker.Call(result);
+					STAInvoker.STACallWrapper<string> getterDelegate = (STAInvoker.STACallWrapper<string>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<string>), this, "torneTec.Visualization.Automation.IViMessage.get_Text");
+					return this.m_STAInvoker.Call(getterDelegate);
 				}
 				else
 				{
@@ -308,8 +308,8 @@ namespace torneTec.Visualization.Instruments
 			{
 				if (this.m_STAInvoker.InvokeRequired)
 				{
-					STAInvoker.STACallWrapperVoid<string> result = (STAInvoker.STACallWrapperVoid<string>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapperVoid<string>), this, "torneTec.Visualization.Automation.IViMessage.set_Text");
-					this.m_STAInvoker.Call(result, value);
+					STAInvoker.STACallWrapperVoid<string> setterDelegate = (STAInvoker.STACallWrapperVoid<string>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapperVoid<string>), this, "torneTec.Visualization.Automation.IViMessage.set_Text");
+					this.m_STAInvoker.Call(setterDelegate, value);
 				}
 				else
 				{
@@ -334,8 +334,8 @@ namespace torneTec.Visualization.Instruments
 			{
 				if (this.m_STAInvoker.InvokeRequired)
 				{
-					STAInvoker.STACallWrapper<int> result = (STAInvoker.STACallWrapper<int>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<int>), this, "torneTec.Visualization.Automation.IViMessage.get_Color");
-					return this.m_STAInvoker.Call(result);
+					STAInvoker.STACallWrapper<int> getterDelegate = (STAInvoker.STACallWrapper<int>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<int>), this, "torneTec.Visualization.Automation.IViMessage.get_Color");
+					return this.m_STAInvoker.Call(getterDelegate);
 				}
 				else
 				{
@@ -356,8 +356,8 @@ namespace torneTec.Visualization.Instruments
 			{
 				if (this.m_STAInvoker.InvokeRequired)
 				{
-					STAInvoker.STACallWrapperVoid<int> result = (STAInvoker.STACallWrapperVoid<int>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapperVoid<int>), this, "torneTec.Visualization.Automation.IViMessage.set_Color");
-					this.m_STAInvoker.Call<int>(result, value);
+					STAInvoker.STACallWrapperVoid<int> setterDelegate = (STAInvoker.STACallWrapperVoid<int>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapperVoid<int>), this, "torneTec.Visualization.Automation.IViMessage.set_Color");
+					this.m_STAInvoker.Call<int>(setterDelegate, value);
 				}
 				else
 				{
@@ -382,8 +382,8 @@ namespace torneTec.Visualization.Instruments
 			{
 				if (this.m_STAInvoker.InvokeRequired)
 				{
-					STAInvoker.STACallWrapper<bool> result = (STAInvoker.STACallWrapper<bool>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<bool>), this, "torneTec.Visualization.Automation.IViMessage.get_Enabled");
-					return this.m_STAInvoker.Call(result);
+					STAInvoker.STACallWrapper<bool> getterDelegate = (STAInvoker.STACallWrapper<bool>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<bool>), this, "torneTec.Visualization.Automation.IViMessage.get_Enabled");
+					return this.m_STAInvoker.Call(getterDelegate);
 				}
 				else
 				{
@@ -404,8 +404,8 @@ namespace torneTec.Visualization.Instruments
 			{
 				if (this.m_STAInvoker.InvokeRequired)
 				{
-					STAInvoker.STACallWrapperVoid<bool> result = (STAInvoker.STACallWrapperVoid<bool>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapperVoid<bool>), this, "torneTec.Visualization.Automation.IViMessage.set_Enabled");
-					this.m_STAInvoker.Call<bool>(result, value);
+					STAInvoker.STACallWrapperVoid<bool> setterDelegate = (STAInvoker.STACallWrapperVoid<bool>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapperVoid<bool>), this, "torneTec.Visualization.Automation.IViMessage.set_Enabled");
+					this.m_STAInvoker.Call<bool>(setterDelegate, value);
 				}
 				else
 				{
