@@ -36,8 +36,8 @@ namespace torneTec.Visualization.Instruments
 		{
 			// Format is "enabled,text,argb", e.g. an enabled red message "Hi" becomes
 			// "1,Hi,-65536".
-			string visibleAsString = (m_Enabled) ? "1" : "0";
-			string str = visibleAsString + "," + m_Text;
+			string enabledAsString = (m_Enabled) ? "1" : "0";
+			string str = enabledAsString + "," + m_Text;
 			str = str + "," + m_Color.ToArgb().ToString();
 			return str;
 		}
