@@ -141,9 +141,8 @@ namespace torneTec.Visualization.Instruments
                 case MultiStateDisplayModeConstants.MultiStateDisplayModeCustom:
                     // The ratio is a whole-number percent for the text part. Products are divided
                     // by 100 with integer division, which truncates.
-                    int value = m_MultiStateLayoutSettings.PercentualTextToLedRatio;
-                    var arrangement = m_MultiStateLayoutSettings.Mode;
-                    switch (arrangement)
+                    int ratio = m_MultiStateLayoutSettings.PercentualTextToLedRatio;
+                    switch (m_MultiStateLayoutSettings.Mode)
                     {
                         // Full overlays both parts on the full bounds, and the ratio is not
                         // applied.
@@ -159,20 +158,19 @@ namespace torneTec.Visualization.Instruments
                             // (0,60,100,140).
                             this.m_MultiStateTextSettings.Bounds =
                                 new Rectangle(
-                                    bounds.Location, new Size(bounds.Width, (bounds.Height * value) / 100));
+                                    bounds.Location, new Size(bounds.Width, (bounds.Height * ratio) / 100));
                             // Rectangle is a struct, so the current LED bounds are copied, edited
                             // and written back as a whole; setting X or Y on the property itself
                             // would only change a temporary copy.
-                            Rectangle tempvar = this.m_MultiStateLedSettings.Bounds;
-                            tempvar.X = this.m_MultiStateTextSettings.Bounds.X;
-                            Rectangle tempvar2 = this.m_MultiStateTextSettings.Bounds;
-                            tempvar.Y = tempvar2.Bottom;
-                            tempvar.Width = bounds.Width; ;
+                            Rectangle lowerLedBounds = this.m_MultiStateLedSettings.Bounds;
+                            lowerLedBounds.X = this.m_MultiStateTextSettings.Bounds.X;
+                            lowerLedBounds.Y = this.m_MultiStateTextSettings.Bounds.Bottom;
+                            lowerLedBounds.Width = bounds.Width;
                             // The LED height is the remainder rather than a second percentage, so
                             // integer truncation never leaves a gap. A height of 201 at 30 gives
                             // 60 for the text and 141 for the LED.
-                            tempvar.Height = bounds.Height - this.m_MultiStateTextSettings.Bounds.Height; ;
-                            this.m_MultiStateLedSettings.Bounds = tempvar;
+                            lowerLedBounds.Height = bounds.Height - this.m_MultiStateTextSettings.Bounds.Height;
+                            this.m_MultiStateLedSettings.Bounds = lowerLedBounds;
                             break;
 
                         case MultiStateLayoutConstants.msstMultiStateLayoutTextRight:
@@ -181,17 +179,15 @@ namespace torneTec.Visualization.Instruments
                                 // ratio. Width 200 at ratio 30 gives an LED width of 140 and text
                                 // (140,0,60,h).
                                 this.m_MultiStateLedSettings.Bounds =
-                                    new Rectangle(bounds.Location, new Size((bounds.Width * (100 - value)) / 100, bounds.Height));
-                                Rectangle tempvar5 = this.m_MultiStateTextSettings.Bounds;
-                                Rectangle tempvar6 = this.m_MultiStateLedSettings.Bounds;
-                                tempvar5.X = tempvar6.Right;
-                                Rectangle tempvar7 = this.m_MultiStateLedSettings.Bounds;
-                                tempvar5.Y = tempvar7.Y;
+                                    new Rectangle(bounds.Location, new Size((bounds.Width * (100 - ratio)) / 100, bounds.Height));
+                                Rectangle rightTextBounds = this.m_MultiStateTextSettings.Bounds;
+                                rightTextBounds.X = this.m_MultiStateLedSettings.Bounds.Right;
+                                rightTextBounds.Y = this.m_MultiStateLedSettings.Bounds.Y;
                                 // The text width is what is left of the full width, so both parts
                                 // always add up to bounds.Width.
-                                tempvar5.Width = bounds.Width - this.m_MultiStateLedSettings.Bounds.Width;
-                                tempvar5.Height = bounds.Height;
-                                this.m_MultiStateTextSettings.Bounds = tempvar5;
+                                rightTextBounds.Width = bounds.Width - this.m_MultiStateLedSettings.Bounds.Width;
+                                rightTextBounds.Height = bounds.Height;
+                                this.m_MultiStateTextSettings.Bounds = rightTextBounds;
                             }
                             break;
 
@@ -200,15 +196,13 @@ namespace torneTec.Visualization.Instruments
                                 // Width 200 at ratio 30 gives text (0,0,60,h). The LED then starts
                                 // at the text's Right edge with the remaining 140.
                                 this.m_MultiStateTextSettings.Bounds =
-                                    new Rectangle(bounds.Location, new Size((bounds.Width * value) / 100, bounds.Height));
-                                Rectangle tempvar8 = this.m_MultiStateTextSettings.Bounds;
-                                Rectangle tempvar9 = this.m_MultiStateLedSettings.Bounds;
-                                tempvar9.X = tempvar8.Right;
-                                Rectangle tempvar10 = this.m_MultiStateTextSettings.Bounds;
-                                tempvar9.Y = tempvar10.Y;
-                                tempvar9.Width = bounds.Width - this.m_MultiStateTextSettings.Bounds.Width;
-                                tempvar9.Height = bounds.Height;
-                                this.m_MultiStateLedSettings.Bounds = tempvar9;
+                                    new Rectangle(bounds.Location, new Size((bounds.Width * ratio) / 100, bounds.Height));
+                                Rectangle rightLedBounds = this.m_MultiStateLedSettings.Bounds;
+                                rightLedBounds.X = this.m_MultiStateTextSettings.Bounds.Right;
+                                rightLedBounds.Y = this.m_MultiStateTextSettings.Bounds.Y;
+                                rightLedBounds.Width = bounds.Width - this.m_MultiStateTextSettings.Bounds.Width;
+                                rightLedBounds.Height = bounds.Height;
+                                this.m_MultiStateLedSettings.Bounds = rightLedBounds;
                             }
                             break;
 
@@ -218,14 +212,13 @@ namespace torneTec.Visualization.Instruments
                                 // The text below gets the rest, starting at the LED's Bottom.
                                 this.m_MultiStateLedSettings.Bounds =
                                     new Rectangle(bounds.Location,
-                                                  new Size(bounds.Width, ((100 - value) * bounds.Height) / 100));
-                                Rectangle tempvar3 = this.m_MultiStateTextSettings.Bounds;
-                                tempvar3.X = this.m_MultiStateLedSettings.Bounds.X;
-                                Rectangle tempvar4 = this.m_MultiStateLedSettings.Bounds;
-                                tempvar3.Y = tempvar4.Bottom;
-                                tempvar3.Width = bounds.Width;
-                                tempvar3.Height = bounds.Height - this.m_MultiStateLedSettings.Bounds.Height;
-                                this.m_MultiStateTextSettings.Bounds = tempvar3;
+                                                  new Size(bounds.Width, ((100 - ratio) * bounds.Height) / 100));
+                                Rectangle lowerTextBounds = this.m_MultiStateTextSettings.Bounds;
+                                lowerTextBounds.X = this.m_MultiStateLedSettings.Bounds.X;
+                                lowerTextBounds.Y = this.m_MultiStateLedSettings.Bounds.Bottom;
+                                lowerTextBounds.Width = bounds.Width;
+                                lowerTextBounds.Height = bounds.Height - this.m_MultiStateLedSettings.Bounds.Height;
+                                this.m_MultiStateTextSettings.Bounds = lowerTextBounds;
                             }
                             break;
                     }
