@@ -49,7 +49,7 @@ namespace torneTec.Visualization.Instruments
                     // Calls from a non-STA thread are marshalled back through the invoker to this
                     // same explicit getter, which then runs on the STA thread.
                     STAInvoker.STACallWrapper<IFontWrapper> d = (STAInvoker.STACallWrapper<IFontWrapper>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<IFontWrapper>), this, "torneTec.Visualization.Automation.IViMultiStateTextSettings.get_Font");
-                    return (IFontWrapper)m_STAInvoker.Call(d);
+                    return m_STAInvoker.Call(d);
                 }
 
                 // Everything reached inside this block runs with the automation flag set, and the
@@ -80,7 +80,7 @@ namespace torneTec.Visualization.Instruments
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<Boolean> d = (STAInvoker.STACallWrapper<Boolean>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<Boolean>), this, "torneTec.Visualization.Automation.IViMultiStateTextSettings.get_DisplayValue");
-                    return (Boolean)this.m_STAInvoker.Call(d);
+                    return this.m_STAInvoker.Call(d);
                 }
 
                 using (new AutomationFlag(true))
@@ -129,7 +129,7 @@ namespace torneTec.Visualization.Instruments
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<Boolean> d = (STAInvoker.STACallWrapper<Boolean>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<Boolean>), this, "torneTec.Visualization.Automation.IViMultiStateTextSettings.get_WordWrap");
-                    return (Boolean)this.m_STAInvoker.Call(d);
+                    return this.m_STAInvoker.Call(d);
                 }
 
                 using (new AutomationFlag(true))
@@ -178,7 +178,7 @@ namespace torneTec.Visualization.Instruments
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<AlignmentConstants> d = (STAInvoker.STACallWrapper<AlignmentConstants>)Delegate.CreateDelegate(typeof(STAInvoker.STACallWrapper<AlignmentConstants>), this, "torneTec.Visualization.Automation.IViMultiStateTextSettings.get_Alignment");
-                    return (AlignmentConstants)this.m_STAInvoker.Call(d);
+                    return this.m_STAInvoker.Call(d);
                 }
 
                 using (new AutomationFlag(true))
