@@ -225,7 +225,7 @@ namespace torneTec.Visualization.Instruments
         {
             m_Owner = owner;
 
-            // Empty rect here, because it will be set by the decorator
+            // m_Bounds stays empty here, because it will be set by MultiStateGlobalSettings.CalculateBounds
 
             m_Font = new TextFontWrapper(m_Owner.Owner.Owner, m_Owner.Owner.Owner.GlobalProperties.TextFont);
             // Event wiring needs m_Font and the instrument, so it has to follow the font creation.
@@ -329,7 +329,7 @@ namespace torneTec.Visualization.Instruments
 
         /// <summary>
         /// Values go through the public setters, so each one invalidates the owner and raises
-        /// PropertyChanged; Alignment and DisplayValue also mark it modified.
+        /// PropertyChanged; Alignment, DisplayValue and WordWrap also mark it modified.
         /// </summary>
         internal void InitializeFromReader(MessagePropertiesReader textPropertiesReader)
         {
@@ -413,7 +413,7 @@ namespace torneTec.Visualization.Instruments
         }
 
         //-------------------------------------------------------------------------
-        // Description: Instrument (read uniquely)
+        // Description: Instrument (read only)
         // Create Date: 1/20/2006 6:45:02 PM
         private MultiStateDisplayInstrument Instrument
         {
