@@ -270,7 +270,7 @@ namespace torneTec.Visualization.Instruments
 		{
 			get
 			{
-				return (MultiStateLayoutConstants) m_Mode;
+				return m_Mode;
 			}
 			set
 			{
@@ -280,7 +280,7 @@ namespace torneTec.Visualization.Instruments
 				{
 					// An undefined enum value is ignored without an error, and the old mode is
 					// kept.
-					if (Enum.IsDefined(typeof(MultiStateLayoutConstants), (MultiStateLayoutConstants) value))
+					if (Enum.IsDefined(typeof(MultiStateLayoutConstants), value))
 					{
 						m_Mode = value;
 						// The alignment must be set before the bounds are updated and the owner is
