@@ -157,7 +157,7 @@ namespace torneTec.Visualization.Instruments
 		#endregion
 		#region Internal Properties
 		/// <summary>
-		/// Owner of this MultiStateLedLayout object
+		/// Owner of this MultiStateLayoutSettings object
 		/// </summary>
 		internal MultiStateGlobalSettings Owner
 		{
