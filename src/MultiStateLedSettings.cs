@@ -281,8 +281,6 @@ namespace torneTec.Visualization.Instruments
                     // so a script can detect a lamp that has been removed.
                     if(m_Owner.IsValid)
                     {
-                        // Going through the internal interface is what raises PropertyChanged for
-                        // this change.
                         return ((IMultiStateLedSettingsInternal)this).Style;
                     }
                     else
