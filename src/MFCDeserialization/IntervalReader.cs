@@ -22,8 +22,8 @@ namespace torneTec.Visualization.Instruments.MFCDeserialization
         internal virtual void DoPropExchange(IStream streamToRead)
         {
             // The count is read as Int32. A zero or negative count yields an empty list.
-            int num = BaseTypeReader.ReadInt32(streamToRead);
-            for (int i = 0; i < num; i++)
+            int count = BaseTypeReader.ReadInt32(streamToRead);
+            for (int i = 0; i < count; i++)
             {
                 IntervalReader reader = this.GetIntervalReader();
                 reader.DoPropExchange(streamToRead);
@@ -98,13 +98,13 @@ namespace torneTec.Visualization.Instruments.MFCDeserialization
             // Blocks are present depending on the record's schema number. Sound data exists only
             // from MakeLong(1, 2) on. LED, picture and range data exist from MakeLong(0, 2) on.
             // The order of the reads must follow the stream layout.
-            int num = BaseTypeReader.ReadInt32(streamToRead);
-            if (num >= BaseTypeReader.MakeLong(1, 2))
+            int version = BaseTypeReader.ReadInt32(streamToRead);
+            if (version >= BaseTypeReader.MakeLong(1, 2))
             {
                 this.m_SoundReader = new SoundReader();
                 this.m_SoundReader.DoPropExchange(streamToRead);
             }
-            if (num >= BaseTypeReader.MakeLong(0, 2))
+            if (version >= BaseTypeReader.MakeLong(0, 2))
             {
                 this.m_LedReader = new LEDPropertiesReader();
                 this.m_LedReader.DoPropExchange(streamToRead);
