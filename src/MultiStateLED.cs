@@ -356,8 +356,8 @@ namespace torneTec.Visualization.Instruments.MFCDeserialization
 namespace torneTec.Visualization.Instruments
 {
     /// <summary>
-    /// Properties of one interval row in the grid. The sort orders give the column order RangeMin,
-    /// RangeMax, IncludeMax, then IncludeMin first, with IntervalProperties last.
+    /// Properties of one interval row in the grid. The sort orders put IncludeMin first, then
+    /// RangeMin, RangeMax and IncludeMax, with IntervalProperties last.
     /// </summary>
     public interface IPropertyGridIntervalCustom : INotifyPropertyChanged
     {
