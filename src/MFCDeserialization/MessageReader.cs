@@ -29,8 +29,8 @@ namespace torneTec.Visualization.Instruments.MFCDeserialization
             m_MessagePropertiesReader.DoPropExchange(streamToRead, base.ArchiveVersion);
 
             m_MessageMapReader.DoPropExchange(streamToRead);
-            // This must follow the map's own exchange, or the read map entries would overwrite the
-            // color.
+            // This must follow the map's own exchange, because the map entries exist only after
+            // it.
             m_MessageMapReader.UpdateTextColor(m_MessagePropertiesReader.TextColor);
         }
 
@@ -38,7 +38,7 @@ namespace torneTec.Visualization.Instruments.MFCDeserialization
         {
             base.InitializeInstrumentElementReaders();
 
-            // Add "subsargements" to m_SubsetCollectionReader
+            // Add the message collection reader to SubsetCollectionReader
             base.SubsetCollectionReader.Add(new MessageCollectionReader(base.ArchiveVersion));
         }
 
