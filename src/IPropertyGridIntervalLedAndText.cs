@@ -25,7 +25,7 @@ namespace torneTec.Visualization.Instruments
         }
 
         /// <summary>
-        /// Attribute order differs from the other interfaces, but the set of attributes is the
+        /// Attribute order differs from IPropertyGridIntervalLed, but the set of attributes is the
         /// same. Only the attributes themselves affect how the field is shown.
         /// </summary>
         [EditControlCell(typeof(NumericCellButtonControl))]
