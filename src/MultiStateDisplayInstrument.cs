@@ -234,7 +234,7 @@ namespace torneTec.Visualization.Instruments
         {
             base.GetObjectData(info, context);
 
-            // A format version for this class. The constructor shown here does not read it back.
+            // A format version for this class. The deserialization constructor does not read it back.
             info.AddValue("MultiStateDisplayInstrumentVersion", 1);
 
             info.AddValue("MultiStateDisplayOpElt", m_MultiStateDisplayOpElt);

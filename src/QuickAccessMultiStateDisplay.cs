@@ -14,7 +14,7 @@ namespace torneTec.Visualization.Instruments
     public class QuickAccessMultiStateDisplay : QuickAccessCommonProperties
     {
         /// <summary>
-        /// Default ctor
+        /// Creates the quick access of the given instrument
         /// </summary>
         /// <param name="owner">owner</param>
         public QuickAccessMultiStateDisplay(InstrumentRoot owner)
