@@ -23,7 +23,8 @@ namespace torneTec.Visualization.Instruments.Tests
         private static readonly Guid LedKind = new Guid("457A7C63-DA8D-11D1-9263-00609711E6EF");
         private readonly string m_Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "msd-" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly string m_OldRoot = InstrumentRelatedFileManagerAccess.RootDirectory;
-        private readonly HostForm m_Host = new HostForm { ShowErrorDialogs = false };
+        private readonly string m_OldDirectory = Environment.CurrentDirectory;
+        private HostForm m_Host = new HostForm { ShowErrorDialogs = false };
 
         public void Dispose()
         {
@@ -33,6 +34,7 @@ namespace torneTec.Visualization.Instruments.Tests
             m_Host.DeleteSelected();
             m_Host.Dispose();
             InstrumentRelatedFileManagerAccess.RootDirectory = m_OldRoot;
+            Environment.CurrentDirectory = m_OldDirectory;
             Directory.Delete(m_Root, true);
         }
 
@@ -82,6 +84,16 @@ namespace torneTec.Visualization.Instruments.Tests
             return m_Host.Instruments.Single();
         }
 
+        private static void SavePng(string path, Color color)
+        {
+            using (var bitmap = new Bitmap(10, 8))
+            using (var graphics = Graphics.FromImage(bitmap))
+            {
+                graphics.Clear(color);
+                bitmap.Save(path, ImageFormat.Png);
+            }
+        }
+
         private static IViMultiStateInterval[] States(object instrument)
         {
             var states = ((IViMultiStateDisplayInstrument)instrument).States;
@@ -122,12 +134,7 @@ namespace torneTec.Visualization.Instruments.Tests
         public void SavedLayoutReopensWithEverythingInIt()
         {
             string png = Path.Combine(m_Root, "p.png"), wav = Path.Combine(m_Root, "s.wav");
-            using (var bitmap = new Bitmap(10, 8))
-            using (var graphics = Graphics.FromImage(bitmap))
-            {
-                graphics.Clear(Color.Red);
-                bitmap.Save(png, ImageFormat.Png);
-            }
+            SavePng(png, Color.Red);
             File.WriteAllBytes(wav, Wav);
             m_Host.StartMeasurement();
             var custom = (IViMultiStateDisplayInstrument)m_Host.AddInstrument();
@@ -275,6 +282,47 @@ namespace torneTec.Visualization.Instruments.Tests
             msd = m_Host.Instruments.Single();
             Assert.Equal(mode, msd.DisplayMode);
             Assert.Equal("Kept", msd.States.Item(0).Message.Text);
+        }
+
+        // Saving and opening a layout in a subfolder of the working root leaves the root, against which
+        // the picture and the sound that is not embedded were saved, as it is.
+        [Fact]
+        public void LayoutInASubfolderFindsItsPictureAndSoundFiles()
+        {
+            // The host is started again, in m_Root, as a user starts it in a folder.
+            m_Host.Dispose();
+            Environment.CurrentDirectory = m_Root;
+            m_Host = new HostForm { ShowErrorDialogs = false };
+            string pics = Directory.CreateDirectory(Path.Combine(m_Root, "pics")).FullName;
+            string png = Path.Combine(pics, "blue.png"), wav = Path.Combine(pics, "beep.wav"), states = Path.Combine(pics, "states.txt");
+            SavePng(png, Color.Blue);
+            File.WriteAllBytes(wav, Wav);
+            File.WriteAllText(states, $"[,0,0,4,4,],1,-16711936,1,Cool,-16777216,1,{png},1,4,1,,0\n");
+            m_Host.StartMeasurement();
+            m_Host.AddInstrument();
+            m_Host.SetSignal("Speed");
+            m_Host.ImportStates(states);
+            var sound = States(m_Host.Instruments.Single())[0].Sound;
+            sound.Embedded = false;
+            sound.Path = wav;
+            m_Host.ExportStates(Path.Combine(m_Root, "out.txt"));
+            string layout = Path.Combine(pics, "x.msdlayout");
+            m_Host.SaveLayout(layout);
+            m_Host.OpenLayout(layout);
+
+            m_Host.SetSignalValue("Speed", 2);
+            Assert.Equal(wav, States(m_Host.Instruments.Single())[0].Sound.Path);
+            using (var bitmap = new Bitmap(400, 300))
+            {
+                using (var graphics = Graphics.FromImage(bitmap))
+                {
+                    m_Host.Instruments.Single().Paint(graphics);
+                }
+                // The picture fills the state's area right of the LED.
+                Rectangle bounds = m_Host.Instruments.Single().Bounds;
+                Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(bounds.Right - 20, bounds.Bottom - 10).ToArgb());
+            }
+            Assert.Empty(m_Host.Errors);
         }
 
         // A sound of the first format (its path only) is embedded at the next save and plays once its file is gone.

@@ -493,7 +493,6 @@ namespace torneTec.Visualization.Host
                 {
                     instrument.Modified = false;
                 }
-                SetWorkingRoot(Path.GetDirectoryName(Path.GetFullPath(path)));
             });
         }
 
@@ -508,7 +507,6 @@ namespace torneTec.Visualization.Host
                     instruments = (object[])new BinaryFormatter().Deserialize(stream);
                 }
                 ClearPanel();
-                SetWorkingRoot(Path.GetDirectoryName(Path.GetFullPath(path)));
                 foreach (MultiStateDisplayInstrument instrument in instruments.OfType<MultiStateDisplayInstrument>())
                 {
                     Place(instrument);
