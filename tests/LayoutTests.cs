@@ -28,14 +28,19 @@ namespace torneTec.Visualization.Instruments.Tests
 
         public void Dispose()
         {
-            // Closed as a user closes the host: no instrument keeps playing, listening or a working root.
+            CloseHost();
+            InstrumentRelatedFileManagerAccess.RootDirectory = m_OldRoot;
+            Environment.CurrentDirectory = m_OldDirectory;
+            Directory.Delete(m_Root, true);
+        }
+
+        // Closed as a user closes the host: no instrument keeps playing, listening or a working root.
+        private void CloseHost()
+        {
             m_Host.StopMeasurement();
             m_Host.Instruments.ToList().ForEach(i => m_Host.Select(i, true));
             m_Host.DeleteSelected();
             m_Host.Dispose();
-            InstrumentRelatedFileManagerAccess.RootDirectory = m_OldRoot;
-            Environment.CurrentDirectory = m_OldDirectory;
-            Directory.Delete(m_Root, true);
         }
 
         // An older program's layout in the encoding of BaseTypeReader (README "Older program's layout file").
@@ -264,7 +269,9 @@ namespace torneTec.Visualization.Instruments.Tests
             selector.AddSurrogate(type, new StreamingContext(StreamingContextStates.All), format);
             using (var stream = File.Create(layout))
             {
-                new BinaryFormatter { SurrogateSelector = selector }.Serialize(stream, new object[] { instrument });
+                var formatter = new BinaryFormatter { SurrogateSelector = selector };
+                formatter.Serialize(stream, "");
+                formatter.Serialize(stream, new object[] { instrument });
             }
         }
 
@@ -284,8 +291,8 @@ namespace torneTec.Visualization.Instruments.Tests
             Assert.Equal("Kept", msd.States.Item(0).Message.Text);
         }
 
-        // Saving and opening a layout in a subfolder of the working root leaves the root, against which
-        // the picture and the sound that is not embedded were saved, as it is.
+        // A layout in a subfolder of the working root, opened by this host and by one started in another folder,
+        // finds the picture and the sound that is not embedded, saved relative to that root.
         [Fact]
         public void LayoutInASubfolderFindsItsPictureAndSoundFiles()
         {
@@ -308,6 +315,14 @@ namespace torneTec.Visualization.Instruments.Tests
             m_Host.ExportStates(Path.Combine(m_Root, "out.txt"));
             string layout = Path.Combine(pics, "x.msdlayout");
             m_Host.SaveLayout(layout);
+            m_Host.OpenLayout(layout);
+            Assert.Equal(wav, States(m_Host.Instruments.Single())[0].Sound.Path);
+
+            // The same layout opened by a host started again in another folder.
+            CloseHost();
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(m_Root, "other")).FullName;
+            m_Host = new HostForm { ShowErrorDialogs = false };
+            m_Host.StartMeasurement();
             m_Host.OpenLayout(layout);
 
             m_Host.SetSignalValue("Speed", 2);
@@ -351,7 +366,7 @@ namespace torneTec.Visualization.Instruments.Tests
             Assert.Equal(Wav, File.ReadAllBytes(player.SoundLocation));
         }
 
-        // A file cut short reports an error and leaves the panel as it was.
+        // A file cut short reports an error and leaves the panel, and the root its paths are taken against, as it was.
         [Theory]
         [InlineData("led")]
         [InlineData("message")]
@@ -366,6 +381,7 @@ namespace torneTec.Visualization.Instruments.Tests
             (kind == "saved" ? (Action<string>)m_Host.OpenLayout : m_Host.OpenLegacyLayout)(path);
             Assert.Single(m_Host.Errors);
             Assert.Same(instrument, m_Host.Instruments.Single());
+            Assert.Equal(m_OldDirectory, m_Host.WorkingRoot);
         }
     }
 }

@@ -478,16 +478,21 @@ namespace torneTec.Visualization.Host
             }
         }
 
-        // Binary serialization of the panel's instruments, in paint order.
+        // Binary serialization of the working root, relative to the layout's folder (the paths in the layout are
+        // relative to it; saving leaves it as it is), then of the panel's instruments, in paint order.
         public void SaveLayout(string path)
         {
             Run(() =>
             {
                 InstrumentRoot[] instruments = m_Panel.Instruments.ToArray();
+                string folder = Path.GetDirectoryName(Path.GetFullPath(path));
+                string root = Uri.UnescapeDataString(new Uri(folder + "/").MakeRelativeUri(new Uri(m_WorkingRoot + "/")).ToString()).TrimEnd('/');
                 using (FileStream stream = File.Create(path))
                 {
+                    var formatter = new BinaryFormatter();
+                    formatter.Serialize(stream, root);
                     // An object[]: Mono's formatter refuses an array whose element type (InstrumentRoot) is not serializable.
-                    new BinaryFormatter().Serialize(stream, instruments.Cast<object>().ToArray());
+                    formatter.Serialize(stream, instruments.Cast<object>().ToArray());
                 }
                 foreach (InstrumentRoot instrument in instruments)
                 {
@@ -496,15 +501,26 @@ namespace torneTec.Visualization.Host
             });
         }
 
-        // Replaces the panel's instruments by those of the saved layout.
+        // Replaces the working root by the layout's and the panel's instruments by those of the saved layout.
         public void OpenLayout(string path)
         {
             Run(() =>
             {
                 object[] instruments;
+                string oldRoot = m_WorkingRoot;
                 using (FileStream stream = File.OpenRead(path))
                 {
-                    instruments = (object[])new BinaryFormatter().Deserialize(stream);
+                    var formatter = new BinaryFormatter();
+                    SetWorkingRoot(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), (string)formatter.Deserialize(stream))));
+                    try
+                    {
+                        instruments = (object[])formatter.Deserialize(stream);
+                    }
+                    catch
+                    {
+                        SetWorkingRoot(oldRoot);
+                        throw;
+                    }
                 }
                 ClearPanel();
                 foreach (MultiStateDisplayInstrument instrument in instruments.OfType<MultiStateDisplayInstrument>())
@@ -532,6 +548,7 @@ namespace torneTec.Visualization.Host
                 byte[] guid = new byte[16];
                 Array.Copy(bytes, guid, 16);
                 IList<MultiStateDisplayInstrument> old = Instruments;
+                string oldRoot = m_WorkingRoot;
                 SetWorkingRoot(Path.GetDirectoryName(Path.GetFullPath(path)));
                 MultiStateDisplayInstrument instrument = new MultiStateDisplayInstrument();
                 instrument.Bounds = new Rectangle(new Point(20, 20), instrument.Bounds.Size);
@@ -544,6 +561,7 @@ namespace torneTec.Visualization.Host
                 {
                     instrument.Invalidated -= Instrument_Invalidated;
                     m_Panel.Remove(instrument);
+                    SetWorkingRoot(oldRoot);
                     throw;
                 }
                 ShowSelection(new MultiStateDisplayInstrument[0]);
